@@ -1,0 +1,31 @@
+using CALLENEX.Data;
+using Tokyo;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace CALLENEX.UI
+{
+    public class UICreditsWindow : UIBaseWindow
+    {
+        public override void Open(UIManager uiManager, UIBaseWindowParams windowParams, UIWindowEvents windowEvents)
+        {
+            // Only requests Pause if play is not already paused.
+            if (GameManager.CurrentSpeedStatus.Value.Item2 != DataManager.GameSpeedStatuses.Pause)
+            {
+                GameManager.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
+            }
+            base.Open(uiManager, windowParams, windowEvents);
+            // Raised after base.Open, so listeners see an already opened window.
+            OnWindowOpened?.Invoke();
+        }
+
+        /// <summary>
+        /// Disabling the window requests Pause again rather than restoring the earlier speed.
+        /// </summary>
+        private void OnDisable()
+        {
+            GameManager.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using System.Linq;
+using CALLENEX.Graph;
+using UnityEngine;
+
+/// <summary>
+/// Gives each visible building's status icons their own stencil ID from a shared pool, so
+/// overlapping buildings do not mask each other's icons.
+/// </summary>
+public class NodeStencilHandler : MonoBehaviour
+{
+    private const string STENCIL_ID_SHADER_NAME = "_StencilID";
+    private const int DEFAULT_STENCIL_ID = 0;
+
+    [SerializeField] private SpriteRenderer _productionStatusMaskRenderer;
+    [SerializeField] private SpriteRenderer _noResourcesProductionStatus;
+    [SerializeField] private SpriteRenderer _noMaintenanceProductionStatus;
+    [SerializeField] private SpriteRenderer _pauseProductionStatus;
+
+    /// <summary>
+    /// The pool holds IDs 3 to 252 and is shared by all instances; 0 means no ID has been taken.
+    /// </summary>
+    private static readonly List<int> _stencilIndexCount = Enumerable.Range(3, 250).ToList();
+    private int _currentStencilIndex;
+
+    private void OnBecameVisible()
+    {
+        // With an empty pool the ID stays as before and no materials are changed.
+        if (_stencilIndexCount.Count == 0) return;
+        _currentStencilIndex = _stencilIndexCount.First();
+        _productionStatusMaskRenderer.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
+        _noResourcesProductionStatus.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
+        _noMaintenanceProductionStatus.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
+        _pauseProductionStatus.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
+        _stencilIndexCount.Remove(_currentStencilIndex);
+    }
+    
+    private void OnBecameInvisible()
+    {
+        // Only a taken ID goes back to the pool; the field is not reset, so the same ID is
+        // returned on every hide.
+        var isOutOfList = _currentStencilIndex != DEFAULT_STENCIL_ID;
+        if (isOutOfList) _stencilIndexCount.Add(_currentStencilIndex);
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Version of the game that wrote the save.
+/// </summary>
+public class SystemSaveSchema : BaseGraphSaveSchema
+{
+    public string Version;
+}
