@@ -418,7 +418,7 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
             
             if (IsWaterLink)
             {
-                _questManager.SendEvent(QuestEventType.ConnectWaterLink, location:_graphData.CurrentLocation);
+                _questManager.SendEvent(QuestEventType.ConnectWaterLink, _graphData.CurrentLocation);
             }
             
             return;

@@ -183,7 +183,7 @@ public class GameManager : MBSingletonDD<GameManager>
             CompleteQuit();
             return;
         }
-        _uiManager.OpenWindow(WindowType.DemoEndWindow, onCloseEvents: new UIWindowEvents(CompleteQuit));
+        _uiManager.OpenWindow(WindowType.DemoEndWindow, windowEvents: new UIWindowEvents(CompleteQuit));
     }
 
     private void CompleteQuit()

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CALLENEX;
 using CALLENEX.Data;
-using CALLENEX.Data.DataStorage;
+using static CALLENEX.Data.DataStorage;
 using CALLENEX.Quests;
 using CALLENEX.Services;
 using CALLENEX.SoundText;

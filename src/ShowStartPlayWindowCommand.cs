@@ -17,7 +17,7 @@ public class ShowStartPlayWindowCommand : BaseCommand
         }
 
         // Only the UI takes input until the window is answered.
-        InputManager.GrantUIExclusiveInput();
+        InputManager.GrantUIExclusiveInput(true);
         _uiManager = ServiceLocator.Current.Get<UIManager>();
         _uiManager.OpenWindow(WindowType.StartPlay, null, new UIWindowEvents(OnAlertAccepted));
     }

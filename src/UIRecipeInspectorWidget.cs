@@ -21,7 +21,7 @@ public class UIRecipeInspectorWidget : UIBaseInspectorWidget
         _baseConstruction = baseConstruction;
         SetSectionActive(true);
         
-        _recipesRows = CollectionInstantiate.Update(_recipesContainer, _baseConstruction.Config.Recipes, 
+        _recipesRows = CollectionInstantiate.Update<ProductionRecipe, UIRecipesRow>(_recipesContainer, _baseConstruction.Config.Recipes, 
             (model, view) =>
             {
                 view.Init(_baseConstruction.Config, model);

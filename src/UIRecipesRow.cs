@@ -29,9 +29,9 @@ public class UIRecipesRow : MonoBehaviour
         var inputs = recipe.In.All(i => i.Stuff == null) && recipe.IsRenovation
             ? new List<CostElement>()
             : recipe.In;
-        CollectionInstantiate.Update(_inputStuffContainer, inputs,
+        CollectionInstantiate.Update<CostElement, UIStuffShort>(_inputStuffContainer, inputs,
             (model, view) => { InitView(view, model, constructionData.SourceResourceZone); });
-        CollectionInstantiate.Update(_outputStuffContainer, recipe.Out,
+        CollectionInstantiate.Update<CostElement, UIStuffShort>(_outputStuffContainer, recipe.Out,
             (model, view) => { InitView(view, model, constructionData.SourceResourceZone); });
 
         _timer.gameObject.SetActive(true);
@@ -47,7 +47,7 @@ public class UIRecipesRow : MonoBehaviour
     public List<UIStuffShort> Init(ConstructionData constructionData)
     {
         var initedRows = CollectionInstantiate
-            .Update(_inputStuffContainer, constructionData.MaintenanceCost,
+            .Update<CostElement, UIStuffShort>(_inputStuffContainer, constructionData.MaintenanceCost,
                 (model, view) => { InitView(view, model, constructionData.SourceResourceZone); })
             .ToList();
 

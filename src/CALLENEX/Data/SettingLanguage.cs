@@ -14,7 +14,7 @@ namespace CALLENEX.Data
         {
             if (_defaultValue >= 0) { return _defaultValue; }
 
-            var allSupportedLanguages = LocalizationManager.GetAllLanguages(true);
+            var allSupportedLanguages = I2.Loc.LocalizationManager.GetAllLanguages(true);
             var systemLanguage = Application.systemLanguage.ToString();
             if (allSupportedLanguages.Contains(systemLanguage))
             {

@@ -225,11 +225,11 @@ namespace CALLENEX.UI
             _detailsAreaTitleLoc.Term = config.LocTerm();
             _recipesTimer.text = StringHelper.ParseTime(config.BaseConstructionTime);
 
-            CollectionInstantiate.Update(_recipesRowContainer, config.Recipes, (recipe, view) => view.Init(config, recipe));
+            CollectionInstantiate.Update<ProductionRecipe, UIRecipesRow>(_recipesRowContainer, config.Recipes, (recipe, view) => view.Init(config, recipe));
             _detailsAreaRecipesContainer.SetActive(config.Recipes.Count > 0);
 
             // Kept so HandleResourcesStatus can recolour the cost rows when stock changes.
-            _costList = CollectionInstantiate.Update(_costRowContainer, config.CostList, (element, view) => view.Init(element)).ToList();
+            _costList = CollectionInstantiate.Update<CostElement, UIStuffRow>(_costRowContainer, config.CostList, (element, view) => view.Init(element)).ToList();
 
             // Colours the rows once now; the subscription below recolours them only on later
             // replacements in this location's storage.
@@ -240,7 +240,7 @@ namespace CALLENEX.UI
                 HandleResourcesStatus(config);
             }).AddTo(_storageStorageObsrv);
 
-            CollectionInstantiate.Update(_maintenanceRowContainer, config.MaintenanceCost, (element, view) => view.Init(element));
+            CollectionInstantiate.Update<CostElement, UIStuffRow>(_maintenanceRowContainer, config.MaintenanceCost, (element, view) => view.Init(element));
             _detailsAreaMaintenanceContainer.SetActive(config.MaintenanceCost.Count > 0);
         }
 

@@ -92,7 +92,7 @@ namespace CALLENEX.UI
                 UpdateButton();
             }).AddTo(_globalStuffChangeObsrv);
 
-            _switcherButtons = CollectionInstantiate.Update(_switcherParent, _constructions, (model, view) => view.Init(this, model)).ToList();
+            _switcherButtons = CollectionInstantiate.Update<ConstructionData, UIBuildMenuButtonSwitcherButton>(_switcherParent, _constructions, (model, view) => view.Init(this, model)).ToList();
 
             UpdateSwitcherColors();
 

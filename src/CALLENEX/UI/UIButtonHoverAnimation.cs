@@ -57,7 +57,7 @@ namespace CALLENEX.UI
             var toScale = isHover ? _targetScale : 1f;
             // Starts from the current scale, not from 1, so leaving halfway through an enter
             // animation reverses smoothly.
-            _animationLerp = new TokyoLerp(_rect.localScale.x, toScale, _time, Math.EaseType.SmoothStep);
+            _animationLerp = new TokyoLerp(_rect.localScale.x, toScale, _time, Tokyo.Math.EaseType.SmoothStep);
             _animationLerp.OnLerpUpdate += lrp => { _rect.localScale = new Vector3(lrp.Value, lrp.Value, 1); };
         }
     }

@@ -17,7 +17,7 @@ namespace CALLENEX.UI
             // Hides instantly first so the show animation always starts from the hidden state.
             _anim.Hide(true);
             base.Open(uiManager, windowParams, windowEvents);
-            _anim.Show(isIgnoreTimeScale: false, (_) =>
+            _anim.Show(isImmediately: false, (_) =>
             {
                 // Listeners hear about the opening only after the show animation ends, not when
                 // base.Open returns.
@@ -29,7 +29,7 @@ namespace CALLENEX.UI
         {
             // base.Close runs only when the hide animation finishes, so the window stays up while
             // it plays.
-            _anim.Hide(isIgnoreTimeScale: false, ((_) => base.Close()));
+            _anim.Hide(isImmediately: false, ((_) => base.Close()));
         }
 
         private void OnEnable()

@@ -1,0 +1,10 @@
+namespace CALLENEX.Services
+{
+    public interface IAnalyticsService
+    {
+        void Init();
+        void OptOut();
+        void StartQuest(string questName);
+        void CompleteQuest(string questName);
+    }
+}

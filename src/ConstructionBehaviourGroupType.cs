@@ -1,0 +1,10 @@
+public enum ConstructionBehaviourGroupType
+{
+    BaseConstruction,
+    Storage,
+    Mission,
+    ResourceZonesConstruction,
+    CutGrain,
+    PlantingGathering,
+    GrowingShearing
+}

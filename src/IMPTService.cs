@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the services that are registered in ServiceLocator.
+/// </summary>
+public interface IMPTService
+{
+}

@@ -1,0 +1,7 @@
+public enum NodeGeneratorStateType
+{
+    Cursor,
+    UnderConstruction,
+    Work,
+    Locked
+}

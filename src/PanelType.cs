@@ -1,0 +1,8 @@
+public enum PanelType
+{
+    FunctionButtonsPanel,
+    QuestPanel,
+    ResourcesPanel,
+    GameSpeedBar,
+    MissionTitleBar
+}

@@ -1,0 +1,5 @@
+public enum PinType
+{
+    In,
+    Out
+}

@@ -1,0 +1,13 @@
+public enum ProductionStatusMessageType
+{
+    None,
+    Normal,
+    Paused,
+    NoResources,
+    NoResourcesToMining,
+    NoEmptySpaceInStorage,
+    NoEmptySpaceToRenovation,
+    NoMaintenance,
+    NoTransport,
+    NoTransportInStorageZone
+}

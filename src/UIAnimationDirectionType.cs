@@ -1,0 +1,7 @@
+public enum UIAnimationDirectionType
+{
+    Right,
+    Left,
+    Top,
+    Bottom
+}

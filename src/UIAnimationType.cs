@@ -1,0 +1,6 @@
+public enum UIAnimationType
+{
+    Movement,
+    Scale,
+    Opacity
+}

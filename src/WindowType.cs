@@ -1,0 +1,11 @@
+public enum WindowType
+{
+    StartPlay,
+    Inspector,
+    BuildMenu,
+    PauseMenu,
+    DemoEndWindow,
+    SettingsMenu,
+    CreditsWindow,
+    ResearchMenu
+}

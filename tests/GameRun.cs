@@ -1,0 +1,76 @@
+// The tests' start: a new process's state, the store set owned by the test's own call, then the host's start.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
+using Host;
+using Steamworks;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class GameRun
+    {
+        public static string DataPath { get; private set; }
+
+        /// <summary>
+        /// Starts the game as `dotnet run --project host` does, behind the store check, and steps until the boot
+        /// queue waits on the player or is done.
+        /// </summary>
+        public static void Start(string dataPath = null, int frames = 60, bool storeOwned = true)
+        {
+            NewProcess();
+            SteamAPI.SetOwnedForTest(storeOwned);
+            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Program.Start(DataPath);
+            Frames(frames);
+        }
+
+        public static void Frames(int count)
+        {
+            for (var i = 0; i < count && !EngineLoop.QuitRequested; i++) EngineLoop.Step(Program.FRAME_TIME);
+        }
+
+        public static void Seconds(float seconds) => Frames((int)Math.Ceiling(seconds / Program.FRAME_TIME));
+
+        /// <summary>
+        /// A fresh process: the engine's objects and scenes gone, every static of the game and the libraries as a new
+        /// process has it (the values read from a second, untouched load of the assemblies; collections new and empty).
+        /// </summary>
+        private static void NewProcess()
+        {
+            EngineLoop.Reset();
+            foreach (var assembly in new[] { typeof(GameManager).Assembly, typeof(SteamAPI).Assembly })
+            {
+                var fresh = Fresh.LoadFromAssemblyPath(assembly.Location);
+                foreach (var type in assembly.GetTypes())
+                {
+                    if (type.IsGenericTypeDefinition || type.Namespace == "UnityEngine" || type.Namespace == "UnityEngine.SceneManagement") continue;
+                    var freshType = fresh.GetType(type.FullName);
+                    RuntimeHelpers.RunClassConstructor(freshType.TypeHandle);
+                    foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        field.SetValue(null, initial == null ? null
+                            : initial.GetType().IsPrimitive || initial is string ? initial
+                            : initial.GetType().IsEnum ? Enum.ToObject(field.FieldType, initial)
+                            : Activator.CreateInstance(field.FieldType.IsInterface ? type.Assembly.GetType(initial.GetType().FullName) : field.FieldType, true));
+                    }
+                }
+            }
+        }
+
+        private static readonly AssemblyLoadContext Fresh = new FreshContext();
+
+        private class FreshContext : AssemblyLoadContext
+        {
+            protected override Assembly Load(AssemblyName name) =>
+                name.Name == "Assembly-CSharp" || name.Name == "Stubs" ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+    }
+}
