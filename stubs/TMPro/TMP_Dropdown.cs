@@ -17,6 +17,7 @@ namespace TMPro
             public string text { get; set; }
         }
 
+        [System.Serializable]
         public class DropdownEvent : UnityEvent<int>
         {
         }

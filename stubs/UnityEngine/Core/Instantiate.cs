@@ -107,7 +107,7 @@ namespace UnityEngine
         private static bool IsCopyable(Type type, int depth)
         {
             if (type.IsPrimitive || type.IsEnum || type.IsValueType || type == typeof(string)) return true;
-            if (typeof(Object).IsAssignableFrom(type)) return true;
+            if (typeof(Object).IsAssignableFrom(type) || type == typeof(object)) return true;
             if (depth >= MaxDepth) return false;
             if (type.IsArray) return type.GetArrayRank() == 1 && IsCopyable(type.GetElementType(), depth + 1);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsCopyable(type.GetGenericArguments()[0], depth + 1);
@@ -138,6 +138,7 @@ namespace UnityEngine
                 foreach (var item in list) listCopy.Add(Copy(item, element, map, depth + 1));
                 return listCopy;
             }
+            if (type == typeof(object) && !IsSerializableClass(value.GetType())) return null;
             var runtimeType = IsSerializableClass(value.GetType()) ? value.GetType() : type;
             var copy = CreateEmpty(runtimeType);
             CopyFields(value, copy, runtimeType, map, depth + 1);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (engine, not rebuilt): runtime listener lists invoked in order; not [Serializable], so clones get their own.
+// Stand-in for UnityEngine.Events (engine, not rebuilt): persistent calls (set in the scene, cloned with it) then runtime listeners, in order.
 using System;
 using System.Collections.Generic;
 
@@ -8,16 +8,43 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+    }
+
+    [Serializable]
     public abstract class UnityEventBase
     {
-        protected readonly List<Delegate> _listeners = new List<Delegate>();
+        [NonSerialized] protected readonly List<Delegate> _listeners = new List<Delegate>();
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        // The inspector's part, for the host: a call to a public method of a scene object, kept and cloned with the event.
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+        }
 
         public void RemoveAllListeners()
         {
             _listeners.Clear();
         }
+
+        protected void InvokePersistent(object[] args)
+        {
+            foreach (var call in m_PersistentCalls.ToArray())
+            {
+                if (call.m_Target == null) continue;
+                var method = call.m_Target.GetType().GetMethod(call.m_MethodName, Type.GetTypeArray(args)) ??
+                             call.m_Target.GetType().GetMethod(call.m_MethodName, Type.EmptyTypes);
+                method.Invoke(call.m_Target, method.GetParameters().Length == 0 ? null : args);
+            }
+        }
     }
 
+    [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call)
@@ -32,6 +59,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent(Array.Empty<object>());
             foreach (var listener in _listeners.ToArray())
             {
                 ((UnityAction)listener)();
@@ -39,6 +67,7 @@ namespace UnityEngine.Events
         }
     }
 
+    [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call)
@@ -53,6 +82,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(new object[] { arg0 });
             foreach (var listener in _listeners.ToArray())
             {
                 ((UnityAction<T0>)listener)(arg0);

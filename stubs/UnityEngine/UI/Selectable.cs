@@ -43,6 +43,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
@@ -60,6 +61,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
+        [System.Serializable]
         public class ToggleEvent : UnityEvent<bool>
         {
         }
@@ -94,6 +96,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [System.Serializable]
         public class SliderEvent : UnityEvent<float>
         {
         }
