@@ -108,6 +108,7 @@ namespace Host
             Set(uiManager, "_panels", new List<UIManager.PanelEntity>
             {
                 new UIManager.PanelEntity { PanelType = PanelType.FunctionButtonsPanel, Panel = functionButtons },
+                new UIManager.PanelEntity { PanelType = PanelType.GameSpeedBar, Panel = BuildGameSpeedBar(ui) },
             });
             return uiManager;
         }
@@ -117,7 +118,45 @@ namespace Host
             var menu = Add<UISettingsMenu>(ui, "SettingsMenu");
             Set(menu, "_optionsCategories", new[] { "term.settings.category.audio", "term.settings.category.video", "term.settings.category.game" }
                 .Select(AssetLoader.Get<UITerm>));
+            TabTemplate(Get<UISliderTabs>(menu, "_uiSliderTabs"));
+            foreach (var volume in new[] { "term.settings.mastervolume", "term.settings.musicvolume", "term.settings.sfxvolume" })
+            {
+                var slider = Get<Slider>(SettingRow<UISliderSettingRow>(menu, volume), "_valueSlider");
+                slider.maxValue = 10f;
+                slider.wholeNumbers = true;
+            }
+            SettingRow<UIDropdownSettingsRow>(menu, "term.settings.windowresolution");
+            ToggleRow(menu, "term.settings.windowmode", "term.windowmode.fullscreen", "term.windowmode.borderless", "term.windowmode.windowed");
+            ToggleRow(menu, "term.settings.fpslimit", "term.fps30", "term.fps60");
+            ToggleRow(menu, "term.settings.vsync", "term.on", "term.off");
+            ToggleRow(menu, "term.settings.language", "term.language.english", "term.language.french");
+            ToggleRow(menu, "term.settings.sharingdata", "term.on", "term.off");
             return menu;
+        }
+
+        private static T SettingRow<T>(UISettingsMenu menu, string setting) where T : UIBaseSettingRow
+        {
+            var row = Add<T>(menu.transform, setting);
+            Set(row, "Setting", AssetLoader.Get(setting));
+            return row;
+        }
+
+        // The options' order is the setting's stored value.
+        private static void ToggleRow(UISettingsMenu menu, string setting, params string[] options)
+        {
+            var row = SettingRow<UIToggleSettingRow>(menu, setting);
+            Set(row, "_optionsCategories", options.Select(AssetLoader.Get<UITerm>));
+            TabTemplate(Get<UISliderTabs>(row, "_uiSliderTabs"));
+        }
+
+        private static void TabTemplate(UISliderTabs tabs) => Add<UISliderTabsElement>(Get<Transform>(tabs, "_elementsContainer"), "Tab");
+
+        private static UIGameSpeedBar BuildGameSpeedBar(Transform ui)
+        {
+            var bar = Add<UIGameSpeedBar>(ui, "GameSpeedBar");
+            Set(bar, "_dataStorage", AssetLoader.Get("DataStorage"));
+            TabTemplate(Get<UISliderTabs>(bar, "_sliderTabs"));
+            return bar;
         }
     }
 }

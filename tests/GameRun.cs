@@ -1,5 +1,6 @@
 // The tests' start: a new process's state, the store set owned by the test's own call, then the host's start.
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +9,7 @@ using System.Runtime.Loader;
 using Host;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.UI;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -28,6 +30,23 @@ namespace Tests
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Program.Start(DataPath);
             Frames(frames);
+        }
+
+        /// <summary>
+        /// A start played up to the game: on a first start the consent window is answered (its toggle set to shareData)
+        /// with its play button, then the intro runs until input is unblocked.
+        /// </summary>
+        public static void StartPlaying(string dataPath = null, bool shareData = false)
+        {
+            Start(dataPath, 900);
+            var startPlay = ServiceLocator.Current.Get<UIManager>().GetWindowByType(WindowType.StartPlay);
+            if (startPlay.gameObject.activeSelf)
+            {
+                var toggle = SceneKit.Get<Toggle>(startPlay, "_sharingDataToggle");
+                if (toggle.isOn != shareData) HostInput.Toggle(toggle);
+                HostInput.Click(SceneKit.Get<Button>(startPlay, "_playButton"));
+            }
+            Seconds(6f);
         }
 
         public static void Frames(int count)
@@ -54,8 +73,18 @@ namespace Tests
                     RuntimeHelpers.RunClassConstructor(freshType.TypeHandle);
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     {
-                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        if (field.IsLiteral) continue;
                         var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        if (field.IsInitOnly)
+                        {
+                            // A readonly collection keeps its object: emptied, and a list refilled with its initial items.
+                            if (field.GetValue(null) is IEnumerable current && !(current is string) && !(current is Array))
+                            {
+                                current.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(current, null);
+                                if (current is IList list) foreach (var item in (IEnumerable)initial) list.Add(item);
+                            }
+                            continue;
+                        }
                         field.SetValue(null, initial == null ? null
                             : initial.GetType().IsPrimitive || initial is string ? initial
                             : initial.GetType().IsEnum ? Enum.ToObject(field.FieldType, initial)
