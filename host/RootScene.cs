@@ -103,13 +103,33 @@ namespace Host
             foreach (var window in new UIBaseWindow[] { startPlay, pauseMenu, settingsMenu, credits, demoEnd, buildMenu, researchMenu, inspector })
                 window.gameObject.SetActive(false);
 
+            var titleBar = BuildMissionAndSocialUI(ui, uiManager, inspector);
             var functionButtons = Add<FunctionButtonsPanel>(ui, "FunctionButtonsPanel");
             Set(functionButtons, "_unlockResearchQuest", AssetLoader.Get("quest.start"));
             Set(uiManager, "_panels", new List<UIManager.PanelEntity>
             {
                 new UIManager.PanelEntity { PanelType = PanelType.FunctionButtonsPanel, Panel = functionButtons },
+                new UIManager.PanelEntity { PanelType = PanelType.MissionTitleBar, Panel = titleBar },
             });
             return uiManager;
+        }
+
+        // The social buttons, the inspector's top buttons (the mission's go button) and the mission title bar.
+        private static UIMissionTitleBar BuildMissionAndSocialUI(Transform ui, UIManager uiManager, UIInspector inspector)
+        {
+            var social = Get<GameObject>(uiManager, "_socialButtonsPanel").transform;
+            Add<Button>(social, "DiscordButton").onClick.AddListener(uiManager.OpenDiscord);
+            Add<Button>(social, "TwitterButton").onClick.AddListener(uiManager.OpenTwitter);
+            Add<Button>(social, "SteamButton").onClick.AddListener(uiManager.OpenSteam);
+
+            var topButtons = Add<UITopButtonsInspectorWidget>(inspector.transform, "TopButtonsWidget");
+            Add<UITopButtonsInspectorWidgetElement>(Get<Transform>(topButtons, "_buttonsContainer"), "Row");
+            Get<List<UIBaseInspectorWidget>>(inspector, "_widgets").Add(topButtons);
+
+            var titleBar = Add<UIMissionTitleBar>(ui, "MissionTitleBar");
+            Set(titleBar, "_graphData", AssetLoader.Get("GraphData"));
+            Get<Button>(titleBar, "_backButton").onClick.AddListener(titleBar.OnBackButtonClick);
+            return titleBar;
         }
 
         private static UISettingsMenu BuildSettingsMenu(Transform ui)

@@ -30,6 +30,17 @@ namespace Tests
             Frames(frames);
         }
 
+        /// <summary>
+        /// Start, then the consent window answered with its play button (when it shows) and the intro run: playable.
+        /// </summary>
+        public static void StartPlaying(string dataPath = null)
+        {
+            Start(dataPath, 900);
+            var startPlay = ServiceLocator.Current.Get<UIManager>().GetWindowByType<CALLENEX.UI.UIStartPlayWindow>(WindowType.StartPlay);
+            if (startPlay.gameObject.activeSelf) HostInput.Click(SceneKit.Get<UnityEngine.UI.Button>(startPlay, "_playButton"));
+            Seconds(6f);
+        }
+
         public static void Frames(int count)
         {
             for (var i = 0; i < count && !EngineLoop.QuitRequested; i++) EngineLoop.Step(Program.FRAME_TIME);
@@ -54,8 +65,15 @@ namespace Tests
                     RuntimeHelpers.RunClassConstructor(freshType.TypeHandle);
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     {
-                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        if (field.IsLiteral) continue;
                         var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        if (field.IsInitOnly)
+                        {
+                            // A readonly collection cannot be replaced: one that a new process starts empty is emptied.
+                            if (initial?.GetType().GetProperty("Count")?.GetValue(initial) is 0)
+                                field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.GetValue(null), null);
+                            continue;
+                        }
                         field.SetValue(null, initial == null ? null
                             : initial.GetType().IsPrimitive || initial is string ? initial
                             : initial.GetType().IsEnum ? Enum.ToObject(field.FieldType, initial)
