@@ -30,6 +30,7 @@ namespace Host
             mainCamera.AddComponent<CinemachineBrain>();
             Set(cameraManager, "_mainCamera", mainCamera.AddComponent<Camera>());
             Set(cameraManager, "_confiner", cameraManager.GetComponentInChildren<CinemachineVirtualCamera>().gameObject.AddComponent<CinemachineConfiner>());
+            Get<CinemachineVirtualCamera>(cameraManager, "_vCam").m_Lens.OrthographicSize = 24f;
             Set(cameraManager, "_introSizeCurve", new AnimationCurve(new Keyframe(0f, 60f), new Keyframe(1f, 24f)));
 
             var inputObject = Go("InputManager", root);
@@ -114,13 +115,14 @@ namespace Host
             return uiManager;
         }
 
-        // The social buttons, the inspector's top buttons (the mission's go button) and the mission title bar.
+        // The social buttons, the pause button, the inspector's top buttons (the mission's go button) and the mission title bar.
         private static UIMissionTitleBar BuildMissionAndSocialUI(Transform ui, UIManager uiManager, UIInspector inspector)
         {
             var social = Get<GameObject>(uiManager, "_socialButtonsPanel").transform;
             Add<Button>(social, "DiscordButton").onClick.AddListener(uiManager.OpenDiscord);
             Add<Button>(social, "TwitterButton").onClick.AddListener(uiManager.OpenTwitter);
             Add<Button>(social, "SteamButton").onClick.AddListener(uiManager.OpenSteam);
+            Add<Button>(ui, "PauseButton").onClick.AddListener(uiManager.OpenPauseMenu);
 
             var topButtons = Add<UITopButtonsInspectorWidget>(inspector.transform, "TopButtonsWidget");
             Add<UITopButtonsInspectorWidgetElement>(Get<Transform>(topButtons, "_buttonsContainer"), "Row");

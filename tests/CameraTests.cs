@@ -114,6 +114,7 @@ namespace Tests
             GameRun.Seconds(0.5f);
             Assert.True(InputManager.IsBlocked);
             Assert.Equal(1f, TokyoFader.Alpha);
+            HostInput.Action("UIEscDown");
             GameRun.Seconds(0.6f);
 
             var confiner = SceneKit.Get<CinemachineConfiner>(Camera, "_confiner");
@@ -125,6 +126,7 @@ namespace Tests
             Assert.False(InputManager.IsBlocked);
             Assert.False(UI.HasOpenedWindow);
             Assert.True(back.gameObject.activeSelf);
+            Assert.Equal("Stone Island", SceneKit.Get<I2.Loc.Localize>(titleBar, "_titleMissionText").GetComponent<TMPro.TMP_Text>().text);
 
             Drag(new Vector2(0f, -45f));
             HostInput.Click(back);
