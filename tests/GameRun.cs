@@ -77,12 +77,9 @@ namespace Tests
                         var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
                         if (field.IsInitOnly)
                         {
-                            // A readonly collection keeps its object: emptied, and a list refilled with its initial items.
-                            if (field.GetValue(null) is IEnumerable current && !(current is string) && !(current is Array))
-                            {
-                                current.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(current, null);
-                                if (current is IList list) foreach (var item in (IEnumerable)initial) list.Add(item);
-                            }
+                            // A readonly collection cannot be replaced: one that a new process starts empty is emptied.
+                            if (initial?.GetType().GetProperty("Count")?.GetValue(initial) is 0)
+                                field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.GetValue(null), null);
                             continue;
                         }
                         field.SetValue(null, initial == null ? null
