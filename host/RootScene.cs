@@ -79,6 +79,7 @@ namespace Host
             Get<GameObject>(uiManager, "_publisherLogoScreen").SetActive(false);
             Get<GameObject>(uiManager, "_developerLogoScreen").SetActive(false);
             Get<UIAlert>(uiManager, "_alert").gameObject.SetActive(false);
+            AlertButtons(Get<UIAlert>(uiManager, "_alert"));
             var ui = canvas.transform;
 
             var startPlay = Add<UIStartPlayWindow>(ui, "StartPlayWindow");
@@ -117,7 +118,30 @@ namespace Host
             var menu = Add<UISettingsMenu>(ui, "SettingsMenu");
             Set(menu, "_optionsCategories", new[] { "term.settings.category.audio", "term.settings.category.video", "term.settings.category.game" }
                 .Select(AssetLoader.Get<UITerm>));
+            ResetProgressRow(menu);
             return menu;
+        }
+
+        private static void AlertButtons(UIAlert alert)
+        {
+            Add<Button>(alert.transform, "AcceptButton").onClick.AddListener(alert.OnAcceptClick);
+            Add<Button>(alert.transform, "DeclineButton").onClick.AddListener(alert.OnDeclineClick);
+        }
+
+        /// <summary>
+        /// The settings window's tabs, one placed per category with its button, and the reset-progress row.
+        /// </summary>
+        private static void ResetProgressRow(UISettingsMenu menu)
+        {
+            var tabs = Get<Transform>(Get<UISliderTabs>(menu, "_uiSliderTabs"), "_elementsContainer");
+            for (var i = 0; i < Get<List<UITerm>>(menu, "_optionsCategories").Count; i++)
+            {
+                var tab = Add<UISliderTabsElement>(tabs, "Tab" + i);
+                Add<Button>(tab.transform, "Button").onClick.AddListener(tab.OnClick);
+            }
+            var row = Add<UIButtonSettingsRow>(menu.transform, "ResetProgressRow");
+            Set(row, "Setting", AssetLoader.Get("term.settings.resetprogress"));
+            Add<Button>(row.transform, "Button").onClick.AddListener(menu.OnResetProgressClick);
         }
     }
 }

@@ -30,6 +30,20 @@ namespace Tests
             Frames(frames);
         }
 
+        /// <summary>
+        /// Start, then the boot played through: the consent window answered if it opens, input unblocked. Whatever
+        /// the test sets before the first frame is done in beforeFrames.
+        /// </summary>
+        public static void StartPlaying(string dataPath = null, Action beforeFrames = null)
+        {
+            Start(dataPath, 0);
+            beforeFrames?.Invoke();
+            Frames(900);
+            var startPlay = ServiceLocator.Current.Get<UIManager>().GetWindowByType<CALLENEX.UI.UIStartPlayWindow>(WindowType.StartPlay);
+            if (startPlay.gameObject.activeSelf) HostInput.Click(SceneKit.Get<UnityEngine.UI.Button>(startPlay, "_playButton"));
+            Seconds(6f);
+        }
+
         public static void Frames(int count)
         {
             for (var i = 0; i < count && !EngineLoop.QuitRequested; i++) EngineLoop.Step(Program.FRAME_TIME);
@@ -54,8 +68,14 @@ namespace Tests
                     RuntimeHelpers.RunClassConstructor(freshType.TypeHandle);
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     {
-                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        if (field.IsLiteral) continue;
                         var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        if (field.IsInitOnly)
+                        {
+                            // A readonly collection cannot be replaced: emptied, as a new process has it.
+                            if (initial is System.Collections.ICollection { Count: 0 }) field.FieldType.GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.GetValue(null), null);
+                            continue;
+                        }
                         field.SetValue(null, initial == null ? null
                             : initial.GetType().IsPrimitive || initial is string ? initial
                             : initial.GetType().IsEnum ? Enum.ToObject(field.FieldType, initial)
