@@ -80,6 +80,7 @@ namespace Host
             Get<GameObject>(uiManager, "_publisherLogoScreen").SetActive(false);
             Get<GameObject>(uiManager, "_developerLogoScreen").SetActive(false);
             Get<UIAlert>(uiManager, "_alert").gameObject.SetActive(false);
+            AlertButtons(Get<UIAlert>(uiManager, "_alert"));
             var ui = canvas.transform;
 
             var startPlay = Add<UIStartPlayWindow>(ui, "StartPlayWindow");
@@ -153,6 +154,8 @@ namespace Host
             ToggleRow(menu, "term.settings.vsync", "term.on", "term.off");
             ToggleRow(menu, "term.settings.language", "term.language.english", "term.language.french");
             ToggleRow(menu, "term.settings.sharingdata", "term.on", "term.off");
+            var resetRow = SettingRow<UIButtonSettingsRow>(menu, "term.settings.resetprogress");
+            Add<Button>(resetRow.transform, "Button").onClick.AddListener(menu.OnResetProgressClick);
             return menu;
         }
 
@@ -171,7 +174,11 @@ namespace Host
             TabTemplate(Get<UISliderTabs>(row, "_uiSliderTabs"));
         }
 
-        private static void TabTemplate(UISliderTabs tabs) => Add<UISliderTabsElement>(Get<Transform>(tabs, "_elementsContainer"), "Tab");
+        private static void TabTemplate(UISliderTabs tabs)
+        {
+            var tab = Add<UISliderTabsElement>(Get<Transform>(tabs, "_elementsContainer"), "Tab");
+            Add<Button>(tab.transform, "Button").onClick.AddPersistentListener(tab, nameof(UISliderTabsElement.OnClick));
+        }
 
         private static UIGameSpeedBar BuildGameSpeedBar(Transform ui)
         {
@@ -179,6 +186,12 @@ namespace Host
             Set(bar, "_dataStorage", AssetLoader.Get("DataStorage"));
             TabTemplate(Get<UISliderTabs>(bar, "_sliderTabs"));
             return bar;
+        }
+
+        private static void AlertButtons(UIAlert alert)
+        {
+            Add<Button>(alert.transform, "AcceptButton").onClick.AddListener(alert.OnAcceptClick);
+            Add<Button>(alert.transform, "DeclineButton").onClick.AddListener(alert.OnDeclineClick);
         }
     }
 }

@@ -33,12 +33,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// A start played up to the game: on a first start the consent window is answered (its toggle set to shareData)
-        /// with its play button, then the intro runs until input is unblocked.
+        /// A start played up to the game: whatever the test sets before the first frame is done in beforeFrames; on a
+        /// first start the consent window is answered (its toggle set to shareData) with its play button, then the intro
+        /// runs until input is unblocked.
         /// </summary>
-        public static void StartPlaying(string dataPath = null, bool shareData = false)
+        public static void StartPlaying(string dataPath = null, bool shareData = false, Action beforeFrames = null)
         {
-            Start(dataPath, 900);
+            Start(dataPath, 0);
+            beforeFrames?.Invoke();
+            Frames(900);
             var startPlay = ServiceLocator.Current.Get<UIManager>().GetWindowByType(WindowType.StartPlay);
             if (startPlay.gameObject.activeSelf)
             {
