@@ -87,7 +87,7 @@ namespace Host
             var credits = Add<UICreditsWindow>(ui, "CreditsWindow");
             var demoEnd = Add<UIDemoEndWindow>(ui, "DemoEndWindow");
             var buildMenu = Add<UIBuildMenu>(ui, "BuildMenu");
-            var researchMenu = Add<UIResearchMenu>(ui, "ResearchMenu");
+            var researchMenu = BuildResearchMenu(ui);
             var inspector = Add<UIInspector>(ui, "Inspector");
             Set(uiManager, "_windows", new List<UIManager.WindowEntity>
             {
@@ -105,11 +105,24 @@ namespace Host
 
             var functionButtons = Add<FunctionButtonsPanel>(ui, "FunctionButtonsPanel");
             Set(functionButtons, "_unlockResearchQuest", AssetLoader.Get("quest.start"));
+            Get<Button>(functionButtons, "_researchButton").onClick.AddListener(functionButtons.OpenResearchWindow);
             Set(uiManager, "_panels", new List<UIManager.PanelEntity>
             {
                 new UIManager.PanelEntity { PanelType = PanelType.FunctionButtonsPanel, Panel = functionButtons },
             });
             return uiManager;
+        }
+
+        private static UIResearchMenu BuildResearchMenu(Transform ui)
+        {
+            var menu = Add<UIResearchMenu>(ui, "ResearchMenu");
+            Set(menu, "_graphData", AssetLoader.Get("GraphData"));
+            Set(menu, "_costTargetLocation", AssetLoader.Get("location.master"));
+            Set(menu, "_categories", new[] { "term.researchcategory.constructions", "term.researchcategory.upgrades" }.Select(AssetLoader.Get<UITerm>));
+            Add<UISliderTabsElement>(Get<Transform>(Get<UISliderTabs>(menu, "_uiSliderTabs"), "_elementsContainer"), "Tab");
+            Add<UIResearchMenuItem>(Get<Transform>(menu, "_researchItemsContainer"), "Item");
+            Add<UIStuffRow>(Get<Transform>(menu, "_costRowContainer"), "CostRow");
+            return menu;
         }
 
         private static UISettingsMenu BuildSettingsMenu(Transform ui)

@@ -1,13 +1,16 @@
 // The tests' start: a new process's state, the store set owned by the test's own call, then the host's start.
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
+using CALLENEX.UI;
 using Host;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.UI;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -28,6 +31,22 @@ namespace Tests
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Program.Start(DataPath);
             Frames(frames);
+        }
+
+        /// <summary>
+        /// Start, then answer the data-sharing window if it opens (its toggle switched on to share) and step until
+        /// the game is playable.
+        /// </summary>
+        public static void StartPlaying(string dataPath = null, bool share = false)
+        {
+            Start(dataPath, frames: 900);
+            var window = ServiceLocator.Current.Get<UIManager>().GetWindowByType<UIStartPlayWindow>(WindowType.StartPlay);
+            if (window.gameObject.activeSelf)
+            {
+                if (share) HostInput.Toggle(SceneKit.Get<Toggle>(window, "_sharingDataToggle"));
+                HostInput.Click(SceneKit.Get<Button>(window, "_playButton"));
+            }
+            Seconds(6f);
         }
 
         public static void Frames(int count)
@@ -54,8 +73,16 @@ namespace Tests
                     RuntimeHelpers.RunClassConstructor(freshType.TypeHandle);
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     {
-                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        if (field.IsLiteral) continue;
                         var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        if (field.IsInitOnly)
+                        {
+                            // A readonly collection that a new process starts empty is emptied in place.
+                            var current = field.GetValue(null);
+                            if (initial is IEnumerable items && !(initial is string) && !items.GetEnumerator().MoveNext())
+                                current.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(current, null);
+                            continue;
+                        }
                         field.SetValue(null, initial == null ? null
                             : initial.GetType().IsPrimitive || initial is string ? initial
                             : initial.GetType().IsEnum ? Enum.ToObject(field.FieldType, initial)
