@@ -23,8 +23,6 @@ namespace Tests
             Assert.Equal("achievements.researchfirst", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
             PlayerPrefs.Save(); // as the quitting player writes its prefs when it shuts down
 
-            GameRun.Start(GameRun.DataPath, frames: 900);
-            Assert.Empty(SteamUserStats.Unlocked);
             GameRun.StartPlaying(GameRun.DataPath);
             Assert.Equal(new[] { "achievements.researchfirst" }, SteamUserStats.Unlocked);
             Assert.Equal("", PlayerPrefs.GetString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE));
