@@ -89,7 +89,7 @@ namespace Host
             var credits = Add<UICreditsWindow>(ui, "CreditsWindow");
             var demoEnd = Add<UIDemoEndWindow>(ui, "DemoEndWindow");
             var buildMenu = Add<UIBuildMenu>(ui, "BuildMenu");
-            var researchMenu = Add<UIResearchMenu>(ui, "ResearchMenu");
+            var researchMenu = BuildResearchMenu(ui);
             var inspector = Add<UIInspector>(ui, "Inspector");
             Set(uiManager, "_windows", new List<UIManager.WindowEntity>
             {
@@ -108,6 +108,7 @@ namespace Host
             var titleBar = BuildMissionAndSocialUI(ui, uiManager, inspector);
             var functionButtons = Add<FunctionButtonsPanel>(ui, "FunctionButtonsPanel");
             Set(functionButtons, "_unlockResearchQuest", AssetLoader.Get("quest.start"));
+            Get<Button>(functionButtons, "_researchButton").onClick.AddListener(functionButtons.OpenResearchWindow);
             Set(uiManager, "_panels", new List<UIManager.PanelEntity>
             {
                 new UIManager.PanelEntity { PanelType = PanelType.FunctionButtonsPanel, Panel = functionButtons },
@@ -134,6 +135,18 @@ namespace Host
             Set(titleBar, "_graphData", AssetLoader.Get("GraphData"));
             Get<Button>(titleBar, "_backButton").onClick.AddListener(titleBar.OnBackButtonClick);
             return titleBar;
+        }
+
+        private static UIResearchMenu BuildResearchMenu(Transform ui)
+        {
+            var menu = Add<UIResearchMenu>(ui, "ResearchMenu");
+            Set(menu, "_graphData", AssetLoader.Get("GraphData"));
+            Set(menu, "_costTargetLocation", AssetLoader.Get("location.master"));
+            Set(menu, "_categories", new[] { "term.researchcategory.constructions", "term.researchcategory.upgrades" }.Select(AssetLoader.Get<UITerm>));
+            TabTemplate(Get<UISliderTabs>(menu, "_uiSliderTabs"));
+            Add<UIResearchMenuItem>(Get<Transform>(menu, "_researchItemsContainer"), "Item");
+            Add<UIStuffRow>(Get<Transform>(menu, "_costRowContainer"), "CostRow");
+            return menu;
         }
 
         private static UISettingsMenu BuildSettingsMenu(Transform ui)

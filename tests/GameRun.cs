@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
+using CALLENEX.UI;
 using Host;
 using Steamworks;
 using UnityEngine;
