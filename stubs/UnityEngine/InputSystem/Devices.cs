@@ -54,7 +54,7 @@ namespace UnityEngine.InputSystem
 
     public class Mouse
     {
-        public static Mouse current { get; } = new Mouse();
+        public static Mouse current { get; private set; } = new Mouse();
 
         public Vector2Control position { get; } = new Vector2Control();
 
@@ -72,7 +72,7 @@ namespace UnityEngine.InputSystem
 
     public class Keyboard
     {
-        public static Keyboard current { get; } = new Keyboard();
+        public static Keyboard current { get; private set; } = new Keyboard();
 
         public ButtonControl escapeKey { get; } = new ButtonControl();
 
