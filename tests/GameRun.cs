@@ -1,13 +1,17 @@
 // The tests' start: a new process's state, the store set owned by the test's own call, then the host's start.
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
+using CALLENEX.UI;
 using Host;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -28,6 +32,56 @@ namespace Tests
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Program.Start(DataPath);
             Frames(frames);
+        }
+
+        /// <summary>
+        /// A fresh start played past the consent window: input unblocked, the game playable.
+        /// </summary>
+        public static void StartPlaying()
+        {
+            Start(frames: 900);
+            var startPlay = ServiceLocator.Current.Get<UIManager>().GetWindowByType<UIStartPlayWindow>(WindowType.StartPlay);
+            HostInput.Click(SceneKit.Get<Button>(startPlay, "_playButton"));
+            Seconds(6f);
+        }
+
+        /// <summary>
+        /// Builds as the player does: the OpenBuildMenu input, the construction's tier tab and chain button, its build
+        /// button, the cursor moved to the node position (as level configs give it: the node's top-left corner) and a
+        /// left click; then, if asked, waits its build time. Returns the node.
+        /// </summary>
+        public static BaseNode Build(string constructionId, Vector2 position, bool wait = true)
+        {
+            var config = DataManager.GetConfig<ConstructionData>(constructionId);
+            var uiManager = ServiceLocator.Current.Get<UIManager>();
+            var menu = uiManager.GetWindowByType<UIBuildMenu>(WindowType.BuildMenu);
+            if (!uiManager.IsOpenedWindow(WindowType.BuildMenu)) HostInput.Action("OpenBuildMenu");
+            for (var i = 0; i < 60 && !uiManager.IsOpenedWindow(WindowType.BuildMenu); i++) Frames(1);
+            var tab = menu.GetComponentsInChildren<UISliderTabsElement>().First(i => i.BaseData == config.Tier);
+            HostInput.Click(tab.GetComponent<Button>());
+            var chain = menu.GetComponentsInChildren<UIBuildMenuChainButton>().First(i => i.TargetConfig == config);
+            HostInput.Click(SceneKit.Get<Button>(chain, "_btn"));
+            Frames(1);
+            var button = menu.GetComponentsInChildren<UIBuildMenuButton>().First(i => i.CurrentConstruction == config);
+            HostInput.Click(SceneKit.Get<Button>(button, "_button"));
+            Click(position + config.Center);
+            var node = DataManager.GraphData.GraphNodes.Last(i => i.Construction.Config == config && i.Generator.State != NodeGeneratorStateType.Cursor);
+            if (wait) Seconds(config.BaseConstructionTime + 0.1f);
+            return node;
+        }
+
+        /// <summary>
+        /// The mouse moved to a world position (through the main camera), then a click of the given button.
+        /// </summary>
+        public static void Click(Vector2 worldPosition, bool right = false)
+        {
+            var camera = ServiceLocator.Current.Get<CameraManager>().MainCamera;
+            HostInput.MoveMouse(camera.WorldToScreenPoint(worldPosition));
+            Frames(1);
+            var button = right ? Mouse.current.rightButton : Mouse.current.leftButton;
+            button.SetPressed(true);
+            Frames(1);
+            button.SetPressed(false);
         }
 
         public static void Frames(int count)
@@ -54,8 +108,20 @@ namespace Tests
                     RuntimeHelpers.RunClassConstructor(freshType.TypeHandle);
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     {
-                        if (field.IsLiteral || field.IsInitOnly) continue;
+                        if (field.IsLiteral) continue;
                         var initial = freshType.GetField(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+                        if (field.IsInitOnly)
+                        {
+                            // A readonly collection cannot be replaced: emptied, and refilled with the fresh one's plain values.
+                            if (field.GetValue(null) is IList list && initial is IList items)
+                            {
+                                list.Clear();
+                                foreach (var item in items) list.Add(item);
+                            }
+                            else if (field.GetValue(null) is IDictionary dictionary) dictionary.Clear();
+                            continue;
+                        }
+
                         field.SetValue(null, initial == null ? null
                             : initial.GetType().IsPrimitive || initial is string ? initial
                             : initial.GetType().IsEnum ? Enum.ToObject(field.FieldType, initial)
