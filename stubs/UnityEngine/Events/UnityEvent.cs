@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (engine, not rebuilt): runtime listener lists invoked in order; not [Serializable], so clones get their own.
+// Stand-in for UnityEngine.Events (engine, not rebuilt): inspector-wired (persistent) calls, which a clone carries re-pointed, then runtime listeners, in order.
 using System;
 using System.Collections.Generic;
 
@@ -18,8 +18,27 @@ namespace UnityEngine.Events
         }
     }
 
+    /// <summary>
+    /// A listener wired in the inspector: serialized with its target, so a clone of a [Serializable] event calls the
+    /// clone's own target.
+    /// </summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+    }
+
     public class UnityEvent : UnityEventBase
     {
+        [SerializeField] private List<PersistentCall> _persistentCalls = new List<PersistentCall>();
+
+        // Host entry: what the editor records when a method is assigned to the event in the inspector.
+        public void AddPersistentListener(UnityAction call)
+        {
+            _persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
+        }
+
         public void AddListener(UnityAction call)
         {
             _listeners.Add(call);
@@ -32,6 +51,11 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            foreach (var call in _persistentCalls.ToArray())
+            {
+                if (call.target) ((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), call.target, call.methodName))();
+            }
+
             foreach (var listener in _listeners.ToArray())
             {
                 ((UnityAction)listener)();

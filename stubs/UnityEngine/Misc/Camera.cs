@@ -21,5 +21,13 @@ namespace UnityEngine
             var y = (position.y / Screen.height * 2f - 1f) * _orthographicSize;
             return new Vector3(cam.x + x, cam.y + y, cam.z + position.z);
         }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var cam = transform.position;
+            var x = ((position.x - cam.x) / (_orthographicSize * aspect) + 1f) / 2f * Screen.width;
+            var y = ((position.y - cam.y) / _orthographicSize + 1f) / 2f * Screen.height;
+            return new Vector3(x, y, position.z - cam.z);
+        }
     }
 }
