@@ -5,6 +5,7 @@ using CALLENEX.SoundText;
 using Dreamteck.Splines;
 using UnityEngine;
 using UnityEngine.Tilemaps;
+using UnityEngine.U2D;
 using static Host.SceneKit;
 
 namespace Host
@@ -33,6 +34,9 @@ namespace Host
                 Zone(zoneManager.transform, "resourcezone.field", 12, -10, 8, 6),
                 Zone(zoneManager.transform, "resourcezone.water", 6, -20, 2, 40),
             });
+            var zonesFilter = new ContactFilter2D();
+            zonesFilter.SetLayerMask(new LayerMask { value = 1 << LayerMask.NameToLayer("ResourceZone") });
+            Set(zoneManager, "_overlapResourceZonesFilter", zonesFilter);
             Set(graphManager, "_resourceZoneManager", zoneManager);
 
             var soundTexts = Add<SoundTextManager>(graphObject.transform, "SoundTextManager");
@@ -61,6 +65,8 @@ namespace Host
             pin.gameObject.SetActive(false);
             Set(node.GetComponent<NodeGenerator>(), "_defaultPin", pin.gameObject);
             Set(baseNode, "_pinsList", new List<BasePin>());
+            var radius = Get<SpriteShapeController>(baseNode.RadiusShape, "_sh").spline;
+            for (var i = 0; i < 8; i++) radius.InsertPointAt(i, Vector3.zero);
             return node;
         }
 
@@ -93,6 +99,7 @@ namespace Host
         private static BaseResourceZone Zone(Transform parent, string config, int x, int y, int width, int height)
         {
             var zone = Go(config, parent);
+            zone.layer = LayerMask.NameToLayer("ResourceZone");
             var tilemap = zone.AddComponent<Tilemap>();
             zone.AddComponent<TilemapCollider2D>();
             zone.AddComponent<CompositeCollider2D>();

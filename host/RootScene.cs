@@ -86,9 +86,9 @@ namespace Host
             var settingsMenu = BuildSettingsMenu(ui);
             var credits = Add<UICreditsWindow>(ui, "CreditsWindow");
             var demoEnd = Add<UIDemoEndWindow>(ui, "DemoEndWindow");
-            var buildMenu = Add<UIBuildMenu>(ui, "BuildMenu");
+            var buildMenu = BuildBuildMenu(ui);
             var researchMenu = Add<UIResearchMenu>(ui, "ResearchMenu");
-            var inspector = Add<UIInspector>(ui, "Inspector");
+            var inspector = BuildInspector(ui);
             Set(uiManager, "_windows", new List<UIManager.WindowEntity>
             {
                 new UIManager.WindowEntity { WindowType = WindowType.StartPlay, Window = startPlay },
@@ -110,6 +110,78 @@ namespace Host
                 new UIManager.PanelEntity { PanelType = PanelType.FunctionButtonsPanel, Panel = functionButtons },
             });
             return uiManager;
+        }
+
+        private static UIBuildMenu BuildBuildMenu(Transform ui)
+        {
+            var graphData = AssetLoader.Get("GraphData");
+            var menu = Add<UIBuildMenu>(ui, "BuildMenu");
+            Set(menu, "_graphData", graphData);
+            Tabs(Get<UISliderTabs>(menu, "_uiSliderTabs"));
+            foreach (var construction in AssetLoader.Get<DataStorage>("DataStorage").Constructions.Where(i => !i.IsGameplayNode))
+            {
+                var chainButton = Add<UIBuildMenuChainButton>(Get<Transform>(menu, "_chainButtonsRoot"), construction.ID);
+                Set(chainButton, "TargetConfig", construction);
+                var button = Get<Button>(chainButton, "_btn");
+                button.targetGraphic = button.gameObject.AddComponent<Image>();
+                button.onClick.AddPersistentListener(chainButton.Click);
+            }
+
+            var schema = Get<UIBuildMenuSchema>(menu, "_schemaViewer");
+            Set(schema, "_graphData", graphData);
+            Go("Arrow", Get<Transform>(schema, "_arrowsContainer"), true);
+            var buildButton = Add<UIBuildMenuButton>(Go("Row", Get<Transform>(schema, "_rowsContainer"), true).transform, "BuildButton");
+            Set(buildButton, "_graphData", graphData);
+            Get<Button>(buildButton, "_button").onClick.AddPersistentListener(buildButton.OnClick);
+            var switcher = Add<UIBuildMenuButtonSwitcherButton>(Get<Transform>(buildButton, "_switcherParent"), "Switcher");
+            switcher.gameObject.AddComponent<Button>().onClick.AddPersistentListener(switcher.OnClick);
+
+            Add<UIStuffRow>(Get<Transform>(menu, "_costRowContainer"), "Row");
+            Add<UIStuffRow>(Get<Transform>(menu, "_maintenanceRowContainer"), "Row");
+            StuffTemplates(Add<UIRecipesRow>(Get<Transform>(menu, "_recipesRowContainer"), "Row"));
+            return menu;
+        }
+
+        private static UIInspector BuildInspector(Transform ui)
+        {
+            var graphData = AssetLoader.Get("GraphData");
+            var inspector = Add<UIInspector>(ui, "Inspector");
+            var root = inspector.transform;
+            var nodeStorage = Add<UINodeStorageWidget>(root, "NodeStorageWidget");
+            Add<UIStuffRow>(Get<Transform>(nodeStorage, "_inStuffContainer"), "Row");
+            Add<UIStuffRow>(Get<Transform>(nodeStorage, "_outStuffContainer"), "Row");
+            var storage = Add<UIStorageInspectorWidget>(root, "StorageInspectorWidget");
+            Set(storage, "_graphData", graphData);
+            Tabs(Get<UISliderTabs>(storage, "_uiSliderTabs"));
+            var category = Add<UIStorageInspectorWidgetCategoryElement>(Get<Transform>(storage, "_tiersContainer"), "Category");
+            Add<UIStuffRow>(category.StuffsContainer, "Row");
+            var recipes = Add<UIRecipeInspectorWidget>(root, "RecipeInspectorWidget");
+            StuffTemplates(Add<UIRecipesRow>(Get<Transform>(recipes, "_recipesContainer"), "Row"));
+            var maintenance = Add<UIMaintenanceInspectorWidget>(root, "MaintenanceInspectorWidget");
+            Set(maintenance, "_graphData", graphData);
+            StuffTemplates(Get<UIRecipesRow>(maintenance, "_recipesRow"));
+            var warning = Add<UIWarningInspectorWidget>(root, "WarningInspectorWidget");
+            var topButtons = Add<UITopButtonsInspectorWidget>(root, "TopButtonsInspectorWidget");
+            Add<UITopButtonsInspectorWidgetElement>(Get<Transform>(topButtons, "_buttonsContainer"), "Button");
+            var toggles = Add<UITogglesInspectorWidget>(root, "TogglesInspectorWidget");
+            var toggle = Add<UITogglesInspectorWidgetElement>(Get<Transform>(toggles, "_togglesContainer"), "Toggle");
+            Set(toggle, "_onTerm", AssetLoader.Get("term.on"));
+            Set(toggle, "_offTerm", AssetLoader.Get("term.off"));
+            Tabs(Get<UISliderTabs>(toggle, "_sliderTabs"));
+            Set(inspector, "_widgets", new UIBaseInspectorWidget[] { nodeStorage, storage, recipes, maintenance, warning, topButtons, toggles });
+            return inspector;
+        }
+
+        private static void Tabs(UISliderTabs tabs)
+        {
+            var tab = Add<UISliderTabsElement>(Get<Transform>(tabs, "_elementsContainer"), "Tab");
+            tab.gameObject.AddComponent<Button>().onClick.AddPersistentListener(tab.OnClick);
+        }
+
+        private static void StuffTemplates(UIRecipesRow row)
+        {
+            Add<UIStuffShort>(Get<Transform>(row, "_inputStuffContainer"), "Stuff");
+            Add<UIStuffShort>(Get<Transform>(row, "_outputStuffContainer"), "Stuff");
         }
 
         private static UISettingsMenu BuildSettingsMenu(Transform ui)
