@@ -85,7 +85,7 @@ namespace CALLENEX.UI
         {
             // Demolish runs before the window closes.
             construction.Demolish();
-            Close();
+            _uiManager.CloseWindow(WindowType.Inspector);
         }
     }
 }
