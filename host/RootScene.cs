@@ -88,9 +88,9 @@ namespace Host
             var settingsMenu = BuildSettingsMenu(ui);
             var credits = Add<UICreditsWindow>(ui, "CreditsWindow");
             var demoEnd = Add<UIDemoEndWindow>(ui, "DemoEndWindow");
-            var buildMenu = Add<UIBuildMenu>(ui, "BuildMenu");
+            var buildMenu = BuildBuildMenu(ui);
             var researchMenu = BuildResearchMenu(ui);
-            var inspector = Add<UIInspector>(ui, "Inspector");
+            var inspector = BuildInspector(ui);
             Set(uiManager, "_windows", new List<UIManager.WindowEntity>
             {
                 new UIManager.WindowEntity { WindowType = WindowType.StartPlay, Window = startPlay },
@@ -105,7 +105,7 @@ namespace Host
             foreach (var window in new UIBaseWindow[] { startPlay, pauseMenu, settingsMenu, credits, demoEnd, buildMenu, researchMenu, inspector })
                 window.gameObject.SetActive(false);
 
-            var titleBar = BuildMissionAndSocialUI(ui, uiManager, inspector);
+            var titleBar = BuildMissionAndSocialUI(ui, uiManager);
             var functionButtons = Add<FunctionButtonsPanel>(ui, "FunctionButtonsPanel");
             Set(functionButtons, "_unlockResearchQuest", AssetLoader.Get("quest.start"));
             Get<Button>(functionButtons, "_researchButton").onClick.AddListener(functionButtons.OpenResearchWindow);
@@ -118,18 +118,14 @@ namespace Host
             return uiManager;
         }
 
-        // The social buttons, the pause button, the inspector's top buttons (the mission's go button) and the mission title bar.
-        private static UIMissionTitleBar BuildMissionAndSocialUI(Transform ui, UIManager uiManager, UIInspector inspector)
+        // The social buttons, the pause button and the mission title bar.
+        private static UIMissionTitleBar BuildMissionAndSocialUI(Transform ui, UIManager uiManager)
         {
             var social = Get<GameObject>(uiManager, "_socialButtonsPanel").transform;
             Add<Button>(social, "DiscordButton").onClick.AddListener(uiManager.OpenDiscord);
             Add<Button>(social, "TwitterButton").onClick.AddListener(uiManager.OpenTwitter);
             Add<Button>(social, "SteamButton").onClick.AddListener(uiManager.OpenSteam);
             Add<Button>(ui, "PauseButton").onClick.AddListener(uiManager.OpenPauseMenu);
-
-            var topButtons = Add<UITopButtonsInspectorWidget>(inspector.transform, "TopButtonsWidget");
-            Add<UITopButtonsInspectorWidgetElement>(Get<Transform>(topButtons, "_buttonsContainer"), "Row");
-            Get<List<UIBaseInspectorWidget>>(inspector, "_widgets").Add(topButtons);
 
             var titleBar = Add<UIMissionTitleBar>(ui, "MissionTitleBar");
             Set(titleBar, "_graphData", AssetLoader.Get("GraphData"));
@@ -143,10 +139,82 @@ namespace Host
             Set(menu, "_graphData", AssetLoader.Get("GraphData"));
             Set(menu, "_costTargetLocation", AssetLoader.Get("location.master"));
             Set(menu, "_categories", new[] { "term.researchcategory.constructions", "term.researchcategory.upgrades" }.Select(AssetLoader.Get<UITerm>));
-            TabTemplate(Get<UISliderTabs>(menu, "_uiSliderTabs"));
+            Tabs(Get<UISliderTabs>(menu, "_uiSliderTabs"));
             Add<UIResearchMenuItem>(Get<Transform>(menu, "_researchItemsContainer"), "Item");
             Add<UIStuffRow>(Get<Transform>(menu, "_costRowContainer"), "CostRow");
             return menu;
+        }
+
+        private static UIBuildMenu BuildBuildMenu(Transform ui)
+        {
+            var graphData = AssetLoader.Get("GraphData");
+            var menu = Add<UIBuildMenu>(ui, "BuildMenu");
+            Set(menu, "_graphData", graphData);
+            Tabs(Get<UISliderTabs>(menu, "_uiSliderTabs"));
+            foreach (var construction in AssetLoader.Get<DataStorage>("DataStorage").Constructions.Where(i => !i.IsGameplayNode))
+            {
+                var chainButton = Add<UIBuildMenuChainButton>(Get<Transform>(menu, "_chainButtonsRoot"), construction.ID);
+                Set(chainButton, "TargetConfig", construction);
+                var button = Get<Button>(chainButton, "_btn");
+                button.targetGraphic = button.gameObject.AddComponent<Image>();
+                button.onClick.AddPersistentListener(chainButton.Click);
+            }
+
+            var schema = Get<UIBuildMenuSchema>(menu, "_schemaViewer");
+            Set(schema, "_graphData", graphData);
+            Go("Arrow", Get<Transform>(schema, "_arrowsContainer"), true);
+            var buildButton = Add<UIBuildMenuButton>(Go("Row", Get<Transform>(schema, "_rowsContainer"), true).transform, "BuildButton");
+            Set(buildButton, "_graphData", graphData);
+            Get<Button>(buildButton, "_button").onClick.AddPersistentListener(buildButton.OnClick);
+            var switcher = Add<UIBuildMenuButtonSwitcherButton>(Get<Transform>(buildButton, "_switcherParent"), "Switcher");
+            switcher.gameObject.AddComponent<Button>().onClick.AddPersistentListener(switcher.OnClick);
+
+            Add<UIStuffRow>(Get<Transform>(menu, "_costRowContainer"), "Row");
+            Add<UIStuffRow>(Get<Transform>(menu, "_maintenanceRowContainer"), "Row");
+            StuffTemplates(Add<UIRecipesRow>(Get<Transform>(menu, "_recipesRowContainer"), "Row"));
+            return menu;
+        }
+
+        private static UIInspector BuildInspector(Transform ui)
+        {
+            var graphData = AssetLoader.Get("GraphData");
+            var inspector = Add<UIInspector>(ui, "Inspector");
+            var root = inspector.transform;
+            var nodeStorage = Add<UINodeStorageWidget>(root, "NodeStorageWidget");
+            Add<UIStuffRow>(Get<Transform>(nodeStorage, "_inStuffContainer"), "Row");
+            Add<UIStuffRow>(Get<Transform>(nodeStorage, "_outStuffContainer"), "Row");
+            var storage = Add<UIStorageInspectorWidget>(root, "StorageInspectorWidget");
+            Set(storage, "_graphData", graphData);
+            Tabs(Get<UISliderTabs>(storage, "_uiSliderTabs"));
+            var category = Add<UIStorageInspectorWidgetCategoryElement>(Get<Transform>(storage, "_tiersContainer"), "Category");
+            Add<UIStuffRow>(category.StuffsContainer, "Row");
+            var recipes = Add<UIRecipeInspectorWidget>(root, "RecipeInspectorWidget");
+            StuffTemplates(Add<UIRecipesRow>(Get<Transform>(recipes, "_recipesContainer"), "Row"));
+            var maintenance = Add<UIMaintenanceInspectorWidget>(root, "MaintenanceInspectorWidget");
+            Set(maintenance, "_graphData", graphData);
+            StuffTemplates(Get<UIRecipesRow>(maintenance, "_recipesRow"));
+            var warning = Add<UIWarningInspectorWidget>(root, "WarningInspectorWidget");
+            var topButtons = Add<UITopButtonsInspectorWidget>(root, "TopButtonsInspectorWidget");
+            Add<UITopButtonsInspectorWidgetElement>(Get<Transform>(topButtons, "_buttonsContainer"), "Button");
+            var toggles = Add<UITogglesInspectorWidget>(root, "TogglesInspectorWidget");
+            var toggle = Add<UITogglesInspectorWidgetElement>(Get<Transform>(toggles, "_togglesContainer"), "Toggle");
+            Set(toggle, "_onTerm", AssetLoader.Get("term.on"));
+            Set(toggle, "_offTerm", AssetLoader.Get("term.off"));
+            Tabs(Get<UISliderTabs>(toggle, "_sliderTabs"));
+            Set(inspector, "_widgets", new UIBaseInspectorWidget[] { nodeStorage, storage, recipes, maintenance, warning, topButtons, toggles });
+            return inspector;
+        }
+
+        private static void Tabs(UISliderTabs tabs)
+        {
+            var tab = Add<UISliderTabsElement>(Get<Transform>(tabs, "_elementsContainer"), "Tab");
+            tab.gameObject.AddComponent<Button>().onClick.AddPersistentListener(tab.OnClick);
+        }
+
+        private static void StuffTemplates(UIRecipesRow row)
+        {
+            Add<UIStuffShort>(Get<Transform>(row, "_inputStuffContainer"), "Stuff");
+            Add<UIStuffShort>(Get<Transform>(row, "_outputStuffContainer"), "Stuff");
         }
 
         private static UISettingsMenu BuildSettingsMenu(Transform ui)
@@ -154,7 +222,7 @@ namespace Host
             var menu = Add<UISettingsMenu>(ui, "SettingsMenu");
             Set(menu, "_optionsCategories", new[] { "term.settings.category.audio", "term.settings.category.video", "term.settings.category.game" }
                 .Select(AssetLoader.Get<UITerm>));
-            TabTemplate(Get<UISliderTabs>(menu, "_uiSliderTabs"));
+            Tabs(Get<UISliderTabs>(menu, "_uiSliderTabs"));
             foreach (var volume in new[] { "term.settings.mastervolume", "term.settings.musicvolume", "term.settings.sfxvolume" })
             {
                 var slider = Get<Slider>(SettingRow<UISliderSettingRow>(menu, volume), "_valueSlider");
@@ -184,20 +252,14 @@ namespace Host
         {
             var row = SettingRow<UIToggleSettingRow>(menu, setting);
             Set(row, "_optionsCategories", options.Select(AssetLoader.Get<UITerm>));
-            TabTemplate(Get<UISliderTabs>(row, "_uiSliderTabs"));
-        }
-
-        private static void TabTemplate(UISliderTabs tabs)
-        {
-            var tab = Add<UISliderTabsElement>(Get<Transform>(tabs, "_elementsContainer"), "Tab");
-            Add<Button>(tab.transform, "Button").onClick.AddPersistentListener(tab, nameof(UISliderTabsElement.OnClick));
+            Tabs(Get<UISliderTabs>(row, "_uiSliderTabs"));
         }
 
         private static UIGameSpeedBar BuildGameSpeedBar(Transform ui)
         {
             var bar = Add<UIGameSpeedBar>(ui, "GameSpeedBar");
             Set(bar, "_dataStorage", AssetLoader.Get("DataStorage"));
-            TabTemplate(Get<UISliderTabs>(bar, "_sliderTabs"));
+            Tabs(Get<UISliderTabs>(bar, "_sliderTabs"));
             return bar;
         }
 

@@ -10,6 +10,7 @@ using CALLENEX.UI;
 using Host;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -51,6 +52,45 @@ namespace Tests
                 HostInput.Click(SceneKit.Get<Button>(startPlay, "_playButton"));
             }
             Seconds(6f);
+        }
+
+        /// <summary>
+        /// Builds as the player does: the OpenBuildMenu input, the construction's tier tab and chain button, its build
+        /// button, the cursor moved to the node position (as level configs give it: the node's top-left corner) and a
+        /// left click; then, if asked, waits its build time. Returns the node.
+        /// </summary>
+        public static BaseNode Build(string constructionId, Vector2 position, bool wait = true)
+        {
+            var config = DataManager.GetConfig<ConstructionData>(constructionId);
+            var uiManager = ServiceLocator.Current.Get<UIManager>();
+            var menu = uiManager.GetWindowByType<UIBuildMenu>(WindowType.BuildMenu);
+            if (!uiManager.IsOpenedWindow(WindowType.BuildMenu)) HostInput.Action("OpenBuildMenu");
+            for (var i = 0; i < 60 && !uiManager.IsOpenedWindow(WindowType.BuildMenu); i++) Frames(1);
+            var tab = menu.GetComponentsInChildren<UISliderTabsElement>().First(i => i.BaseData == config.Tier);
+            HostInput.Click(tab.GetComponent<Button>());
+            var chain = menu.GetComponentsInChildren<UIBuildMenuChainButton>().First(i => i.TargetConfig == config);
+            HostInput.Click(SceneKit.Get<Button>(chain, "_btn"));
+            Frames(1);
+            var button = menu.GetComponentsInChildren<UIBuildMenuButton>().First(i => i.CurrentConstruction == config);
+            HostInput.Click(SceneKit.Get<Button>(button, "_button"));
+            Click(position + config.Center);
+            var node = DataManager.GraphData.GraphNodes.Last(i => i.Construction.Config == config && i.Generator.State != NodeGeneratorStateType.Cursor);
+            if (wait) Seconds(config.BaseConstructionTime + 0.1f);
+            return node;
+        }
+
+        /// <summary>
+        /// The mouse moved to a world position (through the main camera), then a click of the given button.
+        /// </summary>
+        public static void Click(Vector2 worldPosition, bool right = false)
+        {
+            var camera = ServiceLocator.Current.Get<CameraManager>().MainCamera;
+            HostInput.MoveMouse(camera.WorldToScreenPoint(worldPosition));
+            Frames(1);
+            var button = right ? Mouse.current.rightButton : Mouse.current.leftButton;
+            button.SetPressed(true);
+            Frames(1);
+            button.SetPressed(false);
         }
 
         public static void Frames(int count)

@@ -21,10 +21,10 @@ namespace UnityEngine.Events
         [NonSerialized] protected readonly List<Delegate> _listeners = new List<Delegate>();
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
-        // The inspector's part, for the host: a call to a public method of a scene object, kept and cloned with the event.
-        public void AddPersistentListener(Object target, string methodName)
+        // The inspector's part: a call to a public method of a scene object, kept and cloned (re-pointed) with the event.
+        protected void AddPersistent(Delegate call)
         {
-            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+            m_PersistentCalls.Add(new PersistentCall { m_Target = (Object)call.Target, m_MethodName = call.Method.Name });
         }
 
         public void RemoveAllListeners()
@@ -47,6 +47,9 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
+        // Host entry: what the editor records when a method is assigned to the event in the inspector.
+        public void AddPersistentListener(UnityAction call) => AddPersistent(call);
+
         public void AddListener(UnityAction call)
         {
             _listeners.Add(call);
