@@ -37,6 +37,9 @@ namespace Host
             var zonesFilter = new ContactFilter2D();
             zonesFilter.SetLayerMask(new LayerMask { value = 1 << LayerMask.NameToLayer("ResourceZone") });
             Set(zoneManager, "_overlapResourceZonesFilter", zonesFilter);
+            var linksFilter = new ContactFilter2D();
+            linksFilter.SetLayerMask(new LayerMask { value = 1 << LayerMask.NameToLayer("Link") });
+            Set(zoneManager, "_tileOverlapLinkFilter", linksFilter);
             Set(graphManager, "_resourceZoneManager", zoneManager);
 
             var soundTexts = Add<SoundTextManager>(graphObject.transform, "SoundTextManager");
@@ -73,6 +76,7 @@ namespace Host
         private static GameObject LinkPrefab(Transform prefabs, Object graphData)
         {
             var link = Go("Link", prefabs);
+            link.layer = LayerMask.NameToLayer("Link");
             link.AddComponent<SplineComputer>();
             link.AddComponent<PolygonCollider2D>();
             link.AddComponent<PolygonColliderGenerator>().size = 0.3f;
@@ -105,6 +109,8 @@ namespace Host
             zone.AddComponent<CompositeCollider2D>();
             var resourceZone = zone.AddComponent<BaseResourceZone>();
             Set(resourceZone, "_config", AssetLoader.Get(config));
+            Set(resourceZone, "_levelOneTilemap", Go("LevelOne", zone.transform).AddComponent<Tilemap>());
+            Set(resourceZone, "_levelTwoTilemap", Go("LevelTwo", zone.transform).AddComponent<Tilemap>());
             Wire(resourceZone);
             var tile = SceneKit.Get<ResourceZoneDataSO>(resourceZone, "_config").TileBase;
             for (var i = x; i < x + width; i++)

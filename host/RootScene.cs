@@ -194,6 +194,7 @@ namespace Host
             Set(maintenance, "_graphData", graphData);
             StuffTemplates(Get<UIRecipesRow>(maintenance, "_recipesRow"));
             var warning = Add<UIWarningInspectorWidget>(root, "WarningInspectorWidget");
+            Set(warning, "_localize", Get<TextMeshProUGUI>(warning, "_textField").gameObject.AddComponent<I2.Loc.Localize>());
             var topButtons = Add<UITopButtonsInspectorWidget>(root, "TopButtonsInspectorWidget");
             Add<UITopButtonsInspectorWidgetElement>(Get<Transform>(topButtons, "_buttonsContainer"), "Button");
             var toggles = Add<UITogglesInspectorWidget>(root, "TogglesInspectorWidget");
