@@ -315,13 +315,13 @@ namespace CALLENEX.Data
         }
         
         /// <summary>
-        /// Reservations add to the free space. For example, with limit 75, stored 70 and reserved
-        /// 2, the result is 7. The result can be negative when stock exceeds the limit.
+        /// Reserved slots count as used. For example, with limit 75, stored 70 and reserved 2, the
+        /// result is 3. The result can be negative when stock exceeds the limit.
         /// </summary>
         public int CountEmptySpace(LocationData location, StuffType stuffType)
         {
             // One limit per location applies to each stuff type separately, not to the total.
-            return GlobalStuffStorageLimit[location.ID] - GlobalStuffStorage[location.ID][stuffType] + GlobalStuffStorageReserved[location.ID][stuffType];
+            return GlobalStuffStorageLimit[location.ID] - GlobalStuffStorage[location.ID][stuffType] - GlobalStuffStorageReserved[location.ID][stuffType];
         }
         
         /// <summary>
