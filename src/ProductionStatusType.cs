@@ -7,6 +7,5 @@ public enum ProductionStatusType
     None,
     Paused,
     NoResources,
-    NoMaintenance,
-    MaxStorage
+    NoMaintenance
 }

@@ -12,8 +12,8 @@ using UnityEngine.Pool;
 namespace CALLENEX.SoundText
 {
     /// <summary>
-    /// Shows repeating sound words for buildings in the current location that are working while
-    /// their storage is full. The list holds each building at most once while its loop runs.
+    /// Shows repeating sound words for buildings in the current location that are working. The
+    /// list holds each building at most once while its loop runs.
     /// </summary>
     public class SoundTextManager : MonoBehaviour, IMPTService
     {
@@ -62,12 +62,12 @@ namespace CALLENEX.SoundText
             bool isPlaying = _activeSoundTexts.Contains(construction);
             // A new loop starts only if none is already running, which prevents duplicate texts
             // for one building.
-            if (construction.BaseNode.Generator.State == NodeGeneratorStateType.Work && status == ProductionStatusType.MaxStorage && !isPlaying)
+            if (construction.BaseNode.Generator.State == NodeGeneratorStateType.Work && status == ProductionStatusType.Normal && !isPlaying)
             {
                 _activeSoundTexts.Add(construction);
                 Play(construction);
             }
-            else if (isPlaying)
+            else if (isPlaying && status != ProductionStatusType.Normal)
             {
                 // Any other status stops further repeats. The text already on screen still
                 // finishes its animation.
