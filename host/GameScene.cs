@@ -40,7 +40,9 @@ namespace Host
             Set(graphManager, "_resourceZoneManager", zoneManager);
 
             var soundTexts = Add<SoundTextManager>(graphObject.transform, "SoundTextManager");
-            Get<SoundTextItem>(soundTexts, "_soundTextProto").gameObject.SetActive(false);
+            var soundText = Get<SoundTextItem>(soundTexts, "_soundTextProto");
+            soundText.gameObject.SetActive(false);
+            Set(soundText, "_localize", Get<TMPro.TextMeshPro>(soundText, "_text").gameObject.AddComponent<I2.Loc.Localize>());
             Set(graphManager, "_soundTextManager", soundTexts);
 
             Set(graphManager, "LocationColliders", new List<GraphManager.LocationBoundsCollider>
@@ -73,7 +75,9 @@ namespace Host
         private static GameObject LinkPrefab(Transform prefabs, Object graphData)
         {
             var link = Go("Link", prefabs);
-            link.AddComponent<SplineComputer>();
+            link.layer = LayerMask.NameToLayer("Link");
+            var spline = link.AddComponent<SplineComputer>();
+            spline.SetPoints(new[] { new SplinePoint(Vector3.zero), new SplinePoint(Vector3.zero) });
             link.AddComponent<PolygonCollider2D>();
             link.AddComponent<PolygonColliderGenerator>().size = 0.3f;
             var baseLink = link.AddComponent<BaseLink>();
@@ -83,10 +87,15 @@ namespace Host
             Set(baseLink, "_waterResourceZoneConfig", AssetLoader.Get("resourcezone.water"));
             Set(baseLink, "_waterLinkResearchConfig", AssetLoader.Get("research.waterlink"));
             Set(baseLink, "_researchSpeedModifiers", new[] { AssetLoader.Get("research.linkspeed") });
-            Set(baseLink, "View", Wire(link.AddComponent<LinkView>()));
+            var overlapFilter = new ContactFilter2D();
+            overlapFilter.SetLayerMask(new LayerMask { value = 1 << LayerMask.NameToLayer("Default") | 1 << LayerMask.NameToLayer("ResourceZone") });
+            Set(baseLink, "_overlapFilter", overlapFilter);
+            var view = (LinkView)Wire(link.AddComponent<LinkView>());
+            Get<PathGenerator>(view, "_renderer").colorModifier.keys = new[] { new ColorModifier.ColorKey(), new ColorModifier.ColorKey(), new ColorModifier.ColorKey(), new ColorModifier.ColorKey() };
+            Set(baseLink, "View", view);
 
             var follower = Go("Follower", link.transform);
-            follower.AddComponent<SplineFollower>();
+            follower.AddComponent<SplineFollower>().spline = spline;
             follower.AddComponent<BoxCollider2D>().isTrigger = true;
             follower.AddComponent<Rigidbody2D>();
             var linkFollower = follower.AddComponent<LinkFollower>();

@@ -114,8 +114,19 @@ namespace Host
                 new UIManager.PanelEntity { PanelType = PanelType.FunctionButtonsPanel, Panel = functionButtons },
                 new UIManager.PanelEntity { PanelType = PanelType.GameSpeedBar, Panel = BuildGameSpeedBar(ui) },
                 new UIManager.PanelEntity { PanelType = PanelType.MissionTitleBar, Panel = titleBar },
+                new UIManager.PanelEntity { PanelType = PanelType.ResourcesPanel, Panel = BuildResourcesPanel(ui) },
             });
             return uiManager;
+        }
+
+        // The resource bar: one stuff row template that the panel clones per resource.
+        private static UIResourcesPanel BuildResourcesPanel(Transform ui)
+        {
+            var panel = Add<UIResourcesPanel>(ui, "ResourcesPanel");
+            Set(panel, "_graphData", AssetLoader.Get("GraphData"));
+            Set(panel, "_dataStorage", AssetLoader.Get("DataStorage"));
+            Add<UIStuffRow>(panel.transform, "Row");
+            return panel;
         }
 
         // The social buttons, the pause button and the mission title bar.
