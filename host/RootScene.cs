@@ -90,7 +90,7 @@ namespace Host
             var demoEnd = Add<UIDemoEndWindow>(ui, "DemoEndWindow");
             var buildMenu = BuildBuildMenu(ui);
             var researchMenu = BuildResearchMenu(ui);
-            var inspector = BuildInspector(ui);
+            var inspector = BuildInspector(ui, localizationManager);
             Set(uiManager, "_windows", new List<UIManager.WindowEntity>
             {
                 new UIManager.WindowEntity { WindowType = WindowType.StartPlay, Window = startPlay },
@@ -186,7 +186,7 @@ namespace Host
             return menu;
         }
 
-        private static UIInspector BuildInspector(Transform ui)
+        private static UIInspector BuildInspector(Transform ui, LocalizationManager localizationManager)
         {
             var graphData = AssetLoader.Get("GraphData");
             var inspector = Add<UIInspector>(ui, "Inspector");
@@ -198,6 +198,8 @@ namespace Host
             Set(storage, "_graphData", graphData);
             Tabs(Get<UISliderTabs>(storage, "_uiSliderTabs"));
             var category = Add<UIStorageInspectorWidgetCategoryElement>(Get<Transform>(storage, "_tiersContainer"), "Category");
+            Get<I2.Loc.Localize>(category, "_locCategory").LocalizeCallBack =
+                new I2.Loc.EventCallback { Target = localizationManager, MethodName = nameof(LocalizationManager.ReplaceSuffixByLocale) };
             Add<UIStuffRow>(category.StuffsContainer, "Row");
             var recipes = Add<UIRecipeInspectorWidget>(root, "RecipeInspectorWidget");
             StuffTemplates(Add<UIRecipesRow>(Get<Transform>(recipes, "_recipesContainer"), "Row"));

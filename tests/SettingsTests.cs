@@ -51,6 +51,14 @@ namespace Tests
             Assert.Equal(FullScreenMode.ExclusiveFullScreen, Screen.fullScreenMode);
             Assert.Equal(1280, Screen.width);
             Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
+
+            // The locale's suffix: the storage inspector's category labels end with " :" in French.
+            var storage = DataManager.GraphData.GetNodeByEntityID("storage_1");
+            storage.OnPointerDown(HostInput.Pointer(Vector2.zero));
+            storage.OnPointerUp(HostInput.Pointer(Vector2.zero));
+            GameRun.Seconds(1f);
+            var category = ServiceLocator.Current.Get<UIManager>().GetWindowByType(WindowType.Inspector).GetComponentInChildren<UIStorageInspectorWidgetCategoryElement>();
+            Assert.EndsWith(" :", SceneKit.Get<I2.Loc.Localize>(category, "_locCategory").GetComponent<TextMeshProUGUI>().text);
         }
 
         [Fact]
