@@ -82,5 +82,19 @@ namespace Tests
             Assert.Equal(113, Tiles("resourcezone.forest"));
             Assert.False(Zone("resourcezone.forest").Tilemap.HasTile(new Vector3Int(-17, 0, 0)));
         }
+
+        [Fact]
+        public void LinkAcrossTheForestCutsTheTilesUnderIt()
+        {
+            GameRun.StartPlaying();
+            var depot = GameRun.Build("construction.storage", new Vector2(-17, 12));
+            var sawmill = GameRun.Build("construction.sawmill", new Vector2(-17, -10));
+            Assert.Equal(128, Tiles("resourcezone.forest"));
+            LinkTests.Link(LinkTests.Pin(depot, PinType.Out), LinkTests.Pin(sawmill, PinType.In));
+            Assert.Single(LinkTests.Pin(sawmill, PinType.In).Links);
+            Assert.Equal(104, Tiles("resourcezone.forest")); // a band along the link's S-curve
+            Assert.False(Zone("resourcezone.forest").Tilemap.HasTile(new Vector3Int(-15, 0, 0)));
+            Assert.True(Zone("resourcezone.forest").Tilemap.HasTile(new Vector3Int(-19, 0, 0)));
+        }
     }
 }
