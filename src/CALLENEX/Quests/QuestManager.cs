@@ -265,7 +265,7 @@ namespace CALLENEX.Quests
             if (questObjective.IsComplete)
                 return;
 
-            QuestEvent questEvent = _collectedQuestEvents.Find(i => CompareQuestEvents(i, questObjective.TargetEvent));
+            QuestEvent questEvent = _collectedQuestEvents.Find(i => CompareQuestEvents(questObjective.TargetEvent, i));
 
             if (questEvent == null)
                 return;
@@ -280,7 +280,7 @@ namespace CALLENEX.Quests
         }
 
         /// <summary>
-        /// The first event matches when every non-blank ID it lists also appears in the second;
+        /// An objective's event (first) matches a sent event (second) listing every non-blank ID it lists;
         /// blank IDs act as wildcards, and the location condition always holds as written.
         /// </summary>
         private bool CompareQuestEvents(QuestEvent qe1, QuestEvent qe2)
