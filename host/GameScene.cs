@@ -53,6 +53,7 @@ namespace Host
                 Location(graphObject.transform, "location.master", new Vector2(0f, 0f), new Vector2(80f, 60f)),
                 Location(graphObject.transform, "location.island", new Vector2(100f, 0f), new Vector2(40f, 40f)),
             });
+            NodeObjective(graphObject.transform, "construction.forester", "quest.start", new Vector2(-12f, 6f));
         }
 
         private static GameObject NodePrefab(Transform prefabs, Object graphData)
@@ -125,6 +126,28 @@ namespace Host
                 for (var j = y; j < y + height; j++)
                     tilemap.SetTile(new Vector3Int(i, j, 0), tile);
             return resourceZone;
+        }
+
+        // A placement hint shown while its quest runs: outline, title and collider laid out by its Setup, as the
+        // editor's setup leaves it in the scene.
+        private static void NodeObjective(Transform parent, string construction, string quest, Vector2 position)
+        {
+            var go = Go(construction + ".objective", parent);
+            go.layer = LayerMask.NameToLayer("Objective");
+            go.transform.position = position;
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            var objective = go.AddComponent<CALLENEX.Graph.NodeObjective>();
+            Set(objective, "_nodeConfig", AssetLoader.Get(construction));
+            Set(objective, "_initialQuest", AssetLoader.Get(quest));
+            Set(objective, "_finalQuest", AssetLoader.Get(quest));
+            var title = Go("Title", go.transform, true);
+            Set(objective, "_title", title.AddComponent<TMPro.TextMeshPro>());
+            Set(objective, "_titleLocalize", title.AddComponent<I2.Loc.Localize>());
+            Set(objective, "_titleRect", title.transform);
+            Wire(objective);
+            var outline = Get<SpriteShapeController>(objective, "_sh").spline;
+            for (var i = 0; i < 8; i++) outline.InsertPointAt(i, Vector3.zero);
+            objective.Setup();
         }
 
         private static GraphManager.LocationBoundsCollider Location(Transform parent, string config, Vector2 center, Vector2 size)

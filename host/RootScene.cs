@@ -75,6 +75,7 @@ namespace Host
             var canvas = Go("Canvas", root, true);
             canvas.AddComponent<Canvas>();
             var uiManager = canvas.AddComponent<UIManager>();
+            BuildEndGameMessage(canvas.transform, uiManager);
             Wire(uiManager);
             Get<GameObject>(uiManager, "_loadingScreen").SetActive(false);
             Get<GameObject>(uiManager, "_publisherLogoScreen").SetActive(false);
@@ -115,8 +116,53 @@ namespace Host
                 new UIManager.PanelEntity { PanelType = PanelType.GameSpeedBar, Panel = BuildGameSpeedBar(ui) },
                 new UIManager.PanelEntity { PanelType = PanelType.MissionTitleBar, Panel = titleBar },
                 new UIManager.PanelEntity { PanelType = PanelType.ResourcesPanel, Panel = BuildResourcesPanel(ui) },
+                new UIManager.PanelEntity { PanelType = PanelType.QuestPanel, Panel = BuildQuestPanel(ui, localizationManager) },
             });
             return uiManager;
+        }
+
+        // The quest panel: one tracker template (name, description, location row, objective row template) that the panel
+        // clones per arc; descriptions highlight the terms they name through the localization manager.
+        private static UIQuestPanel BuildQuestPanel(Transform ui, LocalizationManager localizationManager)
+        {
+            var panel = Add<UIQuestPanel>(ui, "QuestPanel");
+            var quest = Go("Quest", panel.transform, true);
+            quest.AddComponent<UIAnimation>();
+            var tracker = quest.AddComponent<UIQuestPanelQuest>();
+            var location = Go("Location", quest.transform, true);
+            Set(tracker, "_locationObj", location);
+            Set(tracker, "_locationLocalize", LocalizedText(location.transform, "Text"));
+            Wire(tracker);
+            var highlight = new I2.Loc.EventCallback { Target = localizationManager, MethodName = "HighlightTermsInText" };
+            Get<I2.Loc.Localize>(tracker, "_descriptionTextLoc").LocalizeCallBack = highlight;
+
+            var objective = Go("Objective", Get<Transform>(tracker, "_questObjectivesContainer"), true).AddComponent<UIQuestPanelQuestObjective>();
+            var description = LocalizedText(objective.transform, "Description");
+            description.LocalizeCallBack = highlight;
+            Set(objective, "_descriptionLoc", description);
+            Set(objective, "_descriptionLocParamsManager", description.gameObject.AddComponent<I2.Loc.LocalizationParamsManager>());
+            Set(objective, "_description", description.GetComponent<TextMeshProUGUI>());
+            Set(objective, "_defaultColor", Color.white);
+            Set(objective, "_completeColor", ColorHelper.ObjectiveColor);
+            Wire(objective);
+            return panel;
+        }
+
+        // The end message: one text with its Localize and the parameters (the statistic) it fills in.
+        private static void BuildEndGameMessage(Transform ui, UIManager uiManager)
+        {
+            var localize = LocalizedText(ui, "EndGameMessage");
+            var message = localize.gameObject.AddComponent<UIEndGameMessage>();
+            Set(message, "_localize", localize);
+            Set(message, "_localizationParamsManager", localize.gameObject.AddComponent<I2.Loc.LocalizationParamsManager>());
+            Set(uiManager, "_endGameMessage", message);
+        }
+
+        private static I2.Loc.Localize LocalizedText(Transform parent, string name)
+        {
+            var text = Go(name, parent, true);
+            text.AddComponent<TextMeshProUGUI>();
+            return text.AddComponent<I2.Loc.Localize>();
         }
 
         // The resource bar: one stuff row template that the panel clones per resource.
