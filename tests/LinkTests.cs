@@ -173,7 +173,7 @@ namespace Tests
             return heard;
         }
 
-        private static void Link(BasePin from, BasePin to) => Drag(from, from.transform.position, to);
+        internal static void Link(BasePin from, BasePin to) => Drag(from, from.transform.position, to);
 
         /// <summary>
         /// Pointer down at from on a pin or a link, the mouse moved onto the target pin (entering it) or to the
@@ -196,7 +196,7 @@ namespace Tests
             GameRun.Frames(1);
         }
 
-        private static BasePin Pin(BaseNode node, PinType type) => node.PinsList.First(i => i.Config.PinType == type);
+        internal static BasePin Pin(BaseNode node, PinType type) => node.PinsList.First(i => i.Config.PinType == type);
 
         private static int Stock(string stuff) =>
             DataManager.GraphData.GlobalStuffStorage["location.master"][DataManager.GetConfig<StuffType>(stuff)];
