@@ -43,8 +43,8 @@ namespace Tests
         {
             GameRun.StartPlaying(shareData: true);
             var menu = SettingsTests.OpenSettings();
-            SettingsTests.Tabs(menu)[2].OnClick();
-            SettingsTests.Options(menu, "term.settings.sharingdata")[1].OnClick();
+            HostInput.Click(SettingsTests.Tabs(menu)[2].GetComponent<Button>());
+            HostInput.Click(SettingsTests.Options(menu, "term.settings.sharingdata")[1].GetComponent<Button>());
 
             Assert.False(GameAnalytics.EventSubmissionEnabled);
             Assert.True(AnalyticsService.Instance.IsOptedOut);

@@ -21,7 +21,7 @@ namespace Tests
             Assert.Equal(3f, Time.timeScale);
 
             var bar = ServiceLocator.Current.Get<UIManager>().GetPanelByType<UIGameSpeedBar>(PanelType.GameSpeedBar);
-            bar.GetComponentsInChildren<UISliderTabsElement>()[2].OnClick();
+            HostInput.Click(bar.GetComponentsInChildren<UISliderTabsElement>()[2].GetComponent<Button>());
             Assert.Equal(2f, Time.timeScale);
         }
 

@@ -32,18 +32,18 @@ namespace Tests
             GameRun.StartPlaying();
             var menu = OpenSettings();
 
-            Tabs(menu)[1].OnClick();
-            Options(menu, "term.settings.windowmode")[0].OnClick();
-            Options(menu, "term.settings.fpslimit")[0].OnClick();
-            Options(menu, "term.settings.vsync")[1].OnClick();
+            HostInput.Click(Tabs(menu)[1].GetComponent<Button>());
+            HostInput.Click(Options(menu, "term.settings.windowmode")[0].GetComponent<Button>());
+            HostInput.Click(Options(menu, "term.settings.fpslimit")[0].GetComponent<Button>());
+            HostInput.Click(Options(menu, "term.settings.vsync")[1].GetComponent<Button>());
             SceneKit.Get<TMP_Dropdown>(Row<UIDropdownSettingsRow>(menu, "term.settings.windowresolution"), "_dropdown").value = 0;
             Assert.Equal(FullScreenMode.ExclusiveFullScreen, Screen.fullScreenMode);
             Assert.Equal(30, Application.targetFrameRate);
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(1280, Screen.width);
 
-            Tabs(menu)[2].OnClick();
-            Options(menu, "term.settings.language")[1].OnClick();
+            HostInput.Click(Tabs(menu)[2].GetComponent<Button>());
+            HostInput.Click(Options(menu, "term.settings.language")[1].GetComponent<Button>());
             Assert.Equal("French", I2.Loc.LocalizationManager.CurrentLanguage);
             Assert.Equal("Langue", Row<UIToggleSettingRow>(menu, "term.settings.language").TextLocalize.GetComponent<TextMeshProUGUI>().text);
 
