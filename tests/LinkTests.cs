@@ -34,6 +34,28 @@ namespace Tests
         }
 
         [Fact]
+        public void MovingAWorkingSawmillStopsItsRecipeUntilItIsDropped()
+        {
+            GameRun.StartPlaying();
+            var sawmill = BuildSawmillWithDepot();
+            GameRun.Seconds(6.5f);
+            Assert.False(SceneKit.Get<Tokyo.TokyoLerp>(sawmill.Construction, "_productionLerp").IsEnded);
+
+            var camera = ServiceLocator.Current.Get<CameraManager>().MainCamera;
+            Vector2 from = camera.WorldToScreenPoint(sawmill.Center), to = camera.WorldToScreenPoint(sawmill.Center + Vector2.down);
+            HostInput.MoveMouse(from);
+            sawmill.OnPointerDown(HostInput.Pointer(from));
+            HostInput.MoveMouse(to);
+            sawmill.OnDrag(HostInput.Pointer(to));
+            GameRun.Seconds(1f);
+            Assert.True(SceneKit.Get<Tokyo.TokyoLerp>(sawmill.Construction, "_productionLerp").IsEnded);
+
+            sawmill.OnPointerUp(HostInput.Pointer(to));
+            GameRun.Frames(2);
+            Assert.False(SceneKit.Get<Tokyo.TokyoLerp>(sawmill.Construction, "_productionLerp").IsEnded);
+        }
+
+        [Fact]
         public void LinksBreakingTheRulesAreRefusedAndALinkEndIsReRoutedOrDropped()
         {
             GameRun.StartPlaying();
