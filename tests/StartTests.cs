@@ -27,6 +27,9 @@ namespace Tests
             Assert.False(InputManager.IsUIExclusiveGranted);
             Assert.False(uiManager.HasOpenedWindow);
             Assert.NotNull(GraphManager.Instance());
+            Assert.NotNull(ServiceLocator.Current.Get<CALLENEX.Quests.QuestManager>());
+            Assert.True(uiManager.IsShownRootUI);
+            Assert.Equal(Vector2.zero, (Vector2)ServiceLocator.Current.Get<CameraManager>().VirtualCameraPosition);
             Assert.Equal("location.master", DataManager.GraphData.CurrentLocation.ID);
             Assert.Equal(30, DataManager.GraphData.GlobalStuffStorage["location.master"][DataManager.GetConfig<StuffType>("stuff.wood")]);
             Assert.Equal(0f, TokyoFader.Alpha);
