@@ -8,7 +8,6 @@ namespace Backtrace.Unity.Model
 {
     public class BacktraceConfiguration : ScriptableObject
     {
-        public string ServerUrl;
     }
 }
 

@@ -8,12 +8,9 @@ namespace Steamworks
         private static readonly HashSet<string> _unlocked = new HashSet<string>();
 
         public static IReadOnlyCollection<string> Unlocked => _unlocked;
-        public static int StoreCount { get; private set; }
-
         internal static void Clear()
         {
             _unlocked.Clear();
-            StoreCount = 0;
         }
 
         public static bool RequestCurrentStats()
@@ -56,7 +53,6 @@ namespace Steamworks
                 return false;
             }
 
-            StoreCount++;
             return true;
         }
     }

@@ -27,16 +27,10 @@ namespace TMPro
         public int linkTextfirstCharacterIndex;
         public int linkTextLength;
         internal string _linkId;
-        internal string _linkText;
 
         public string GetLinkID()
         {
             return _linkId;
-        }
-
-        public string GetLinkText()
-        {
-            return _linkText;
         }
     }
 
@@ -77,8 +71,7 @@ namespace TMPro
                     {
                         linkTextfirstCharacterIndex = openLink,
                         linkTextLength = plain.Length - openLink,
-                        _linkId = openLinkId,
-                        _linkText = plain.ToString(openLink, plain.Length - openLink)
+                        _linkId = openLinkId
                     });
                     openLink = -1;
                 }

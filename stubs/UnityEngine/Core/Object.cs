@@ -19,8 +19,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => _instanceId;
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null, null, null);

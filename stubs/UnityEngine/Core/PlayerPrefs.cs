@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) => Values.Remove(key);
 
-        public static void DeleteAll() => Values.Clear();
-
         // One line per key: type letter, key and value, tab separated and escaped.
         public static void Save()
         {

@@ -113,8 +113,6 @@ namespace UnityEngine.SceneManagement
             _builders[name] = build;
         }
 
-        public static Scene GetActiveScene() => new Scene(_active);
-
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded || scene._data == DontDestroyScene) return false;

@@ -26,8 +26,6 @@ namespace UnityEngine
 
         public int childCount => _children.Count;
 
-        public Transform GetChild(int index) => _children[index];
-
         public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 
         public void SetParent(Transform parent) => SetParent(parent, true);
@@ -101,12 +99,6 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
-        {
-            get => _localRotation.eulerAngles;
-            set => _localRotation = Quaternion.Euler(value);
-        }
-
         public Vector3 right
         {
             get => rotation * Vector3.right;
@@ -167,18 +159,6 @@ namespace UnityEngine
 
         internal RectTransform()
         {
-        }
-
-        public Vector2 anchorMin
-        {
-            get => _anchorMin;
-            set => ChangeLayout(() => _anchorMin = value);
-        }
-
-        public Vector2 anchorMax
-        {
-            get => _anchorMax;
-            set => ChangeLayout(() => _anchorMax = value);
         }
 
         public Vector2 pivot

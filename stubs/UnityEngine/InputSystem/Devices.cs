@@ -62,8 +62,6 @@ namespace UnityEngine.InputSystem
 
         public ButtonControl rightButton { get; } = new ButtonControl();
 
-        public ButtonControl middleButton { get; } = new ButtonControl();
-
         public void SetPosition(Vector2 position)
         {
             this.position.SetValue(position);

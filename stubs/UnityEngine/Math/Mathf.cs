@@ -68,8 +68,6 @@ namespace UnityEngine
     {
         private static System.Random _random = new System.Random();
 
-        public static void InitState(int seed) => _random = new System.Random(seed);
-
         // 0..1 with both ends included.
         public static float value => (float)(_random.Next() / (double)(int.MaxValue - 1));
 

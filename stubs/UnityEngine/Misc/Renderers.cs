@@ -131,7 +131,6 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(string name, float value) => _globalFloats[name] = value;
-        public static float GetGlobalFloat(string name) => _globalFloats.TryGetValue(name, out var value) ? value : 0f;
     }
 
     // Art is not shipped; a sprite is a named placeholder.

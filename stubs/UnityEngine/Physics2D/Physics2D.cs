@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         private const float Eps = 1e-4f;
 
-        private static readonly HashSet<int> _ignoredLayerPairs = new HashSet<int>();
         private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
         private static Physics2DRunner _runner;
 
@@ -30,16 +29,6 @@ namespace UnityEngine
         }
 
         public static void SyncTransforms() { }
-
-        /// <summary>
-        /// Project setting (the layer collision matrix): pairs of these layers get no trigger messages.
-        /// </summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            var key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-            if (ignore) _ignoredLayerPairs.Add(key);
-            else _ignoredLayerPairs.Remove(key);
-        }
 
         public static int OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, List<Collider2D> results)
         {
@@ -121,8 +110,6 @@ namespace UnityEngine
                     Collider2D a = live[i], b = live[j];
                     if (i == j || (bodies[j] != null && j < i) || bodies[i] == bodies[j] || a.gameObject == b.gameObject) continue;
                     if (!a.isTrigger && !b.isTrigger) continue;
-                    int la = a.gameObject.layer, lb = b.gameObject.layer;
-                    if (_ignoredLayerPairs.Contains(Math.Min(la, lb) * 32 + Math.Max(la, lb))) continue;
                     if (Touch(a, b)) next.Add(a.Serial < b.Serial ? (a, b) : (b, a));
                 }
             }

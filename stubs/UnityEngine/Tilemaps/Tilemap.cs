@@ -106,11 +106,6 @@ namespace UnityEngine.Tilemaps
             return new Vector3(cell.x * _cellSize.x, cell.y * _cellSize.y, cell.z * _cellSize.z);
         }
 
-        public Vector3 CellToWorld(Vector3Int cell)
-        {
-            return transform.TransformPoint(CellToLocal(cell));
-        }
-
         public Vector3 GetCellCenterWorld(Vector3Int cell)
         {
             var local = CellToLocal(cell);
