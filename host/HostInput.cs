@@ -23,8 +23,8 @@ namespace Host
 
         public static void Toggle(Toggle toggle) => toggle.OnPointerClick(Pointer(Vector2.zero));
 
-        public static PointerEventData Pointer(Vector2 position, PointerEventData.InputButton button = PointerEventData.InputButton.Left) =>
-            new PointerEventData(EventSystem.current) { position = position, button = button };
+        public static PointerEventData Pointer(Vector2 position) =>
+            new PointerEventData(EventSystem.current) { position = position };
 
         public static void MoveMouse(Vector2 screenPosition)
         {

@@ -26,10 +26,10 @@ namespace Host
         /// A child object holding T, its unset component and object references filled with new children, as a
         /// designer would assign them in the inspector.
         /// </summary>
-        public static T Add<T>(Transform parent, string name, int depth = 3) where T : Component
+        public static T Add<T>(Transform parent, string name) where T : Component
         {
             var go = Go(name, parent, parent != null && parent is RectTransform);
-            return (T)Wire(go.AddComponent(typeof(T)), depth);
+            return (T)Wire(go.AddComponent(typeof(T)));
         }
 
         public static Component Wire(Component component, int depth = 3)
