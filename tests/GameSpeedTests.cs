@@ -20,9 +20,11 @@ namespace Tests
             HostInput.Action("PauseGameSpeed");
             Assert.Equal(3f, Time.timeScale);
 
+            // The bar opened on 1x; its tab, clicked after the hotkeys, sets 1x again.
+            GameRun.Frames(1);
             var bar = ServiceLocator.Current.Get<UIManager>().GetPanelByType<UIGameSpeedBar>(PanelType.GameSpeedBar);
-            HostInput.Click(bar.GetComponentsInChildren<UISliderTabsElement>()[2].GetComponent<Button>());
-            Assert.Equal(2f, Time.timeScale);
+            HostInput.Click(bar.GetComponentsInChildren<UISliderTabsElement>()[1].GetComponent<Button>());
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]

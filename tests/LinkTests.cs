@@ -169,6 +169,49 @@ namespace Tests
             Assert.False(SawmillSoundWithin(6f));
         }
 
+        [Fact]
+        public void SoundTextsOfTwoSawmillsSharingAnAnimationEachEndTheirOwnItemAcrossAReload()
+        {
+            GameRun.StartPlaying();
+            var depot = GameRun.Build("construction.storage", new Vector2(-11.5f, 4));
+            foreach (var sawmill in new[] { new Vector2(-6, 2), new Vector2(-6, 6) }.Select(i => GameRun.Build("construction.sawmill", i)).ToArray())
+            {
+                Link(Pin(depot, PinType.Out), Pin(sawmill, PinType.In));
+                Link(Pin(sawmill, PinType.Out), Pin(Storage, PinType.In));
+            }
+            Assert.Equal(2, WatchSoundTexts(14f));
+
+            HostInput.Action("QuickSave");
+            GameRun.Frames(2);
+            HostInput.Action("QuickLoad");
+            GameRun.Seconds(3f);
+            Assert.Equal(2, WatchSoundTexts(8f));
+        }
+
+        /// <summary>
+        /// Steps the given time, checking every frame that no sound text's play ends before its last step and that no
+        /// shown item is left with its play over; returns how many buildings had a play started in it.
+        /// </summary>
+        private static int WatchSoundTexts(float seconds)
+        {
+            var last = new System.Collections.Generic.Dictionary<SoundTextItem, (Tokyo.Command.QueueCommand play, int steps)>();
+            var buildings = new System.Collections.Generic.HashSet<BaseConstruction>();
+            for (var i = 0; i < seconds * 60; i++)
+            {
+                GameRun.Frames(1);
+                foreach (var item in ServiceLocator.Current.Get<SoundTextManager>().GetComponentsInChildren<SoundTextItem>(true))
+                {
+                    var play = SceneKit.Get<Tokyo.Command.QueueCommand>(item, "_sequence");
+                    var steps = play?.GetCommandsList().Count ?? 0;
+                    if (last.TryGetValue(item, out var before) && before.play != null && before.play != play) Assert.Equal(1, before.steps);
+                    if (play != null && before.play != play) buildings.Add(item.Construction);
+                    Assert.Equal(item.gameObject.activeSelf, steps > 0);
+                    last[item] = (play, steps);
+                }
+            }
+            return buildings.Count;
+        }
+
         private static BaseNode Storage => DataManager.GraphData.GetNodeByEntityID("storage_1");
 
         /// <summary>

@@ -110,15 +110,15 @@ namespace CALLENEX.SoundText
             if (baseSoundTextAnimation == null)
                 return null;
 
+            // Each play runs on its own copy of the shared animation asset, so its label, building
+            // and OnComplete belong to this item alone and the copy is dropped when it completes.
+            baseSoundTextAnimation = Instantiate(baseSoundTextAnimation);
             SoundTextItem item = _pool.Get();
             item.Init(baseSoundTextAnimation, baseConstruction);
 
-            // The handler clears all subscribers on the shared animation asset before finalising,
-            // so each play's handler fires once. Another item using the same asset at the same
-            // moment loses its handler as well.
             baseSoundTextAnimation.OnComplete += (BaseConstruction _) =>
             {
-                baseSoundTextAnimation.OnComplete = null;
+                Destroy(baseSoundTextAnimation);
                 FinalizeConstructionSequence(item);
             };
 

@@ -75,6 +75,7 @@ namespace CALLENEX.UI
         {
             // Find returns null for data that is not in the tabs, which throws here.
             SetSelectorTo(_elements.Find(i => i.BaseData == elem).gameObject, isInstant);
+            _selectedElement = elem;
         }
 
         private void SetSelectorTo(GameObject go, bool isInstant = false)
