@@ -89,6 +89,8 @@ namespace Host
             var settingsMenu = BuildSettingsMenu(ui);
             var credits = Add<UICreditsWindow>(ui, "CreditsWindow");
             var demoEnd = Add<UIDemoEndWindow>(ui, "DemoEndWindow");
+            Add<Button>(demoEnd.transform, "SteamButton").onClick.AddListener(demoEnd.OpenSteam);
+            Add<Button>(demoEnd.transform, "DiscordButton").onClick.AddListener(demoEnd.OpenDiscord);
             var buildMenu = BuildBuildMenu(ui);
             var researchMenu = BuildResearchMenu(ui);
             var inspector = BuildInspector(ui, localizationManager);

@@ -1,8 +1,10 @@
 // The host's scene tools: what Unity's scene files and inspector give, done in code (objects, serialized fields).
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using CALLENEX.UI;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
@@ -46,11 +48,34 @@ namespace Host
                         field.SetValue(component, Go(Name(field), component.transform, isUI));
                     else if (fieldType == typeof(Transform) || fieldType == typeof(RectTransform))
                         field.SetValue(component, Go(Name(field), component.transform, isUI || fieldType == typeof(RectTransform)).transform);
+                    else if (LocalizedTexts.TryGetValue((type, field.Name), out var textName))
+                        field.SetValue(component, Text(component, type.GetField(textName, FIELDS), isUI).gameObject.AddComponent<Localize>());
                     else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && depth > 0)
                         field.SetValue(component, component.GetComponent(fieldType) ?? Wire(Child(component.transform, Name(field), fieldType, isUI), depth - 1));
                 }
             }
             return component;
+        }
+
+        /// <summary>
+        /// The Localize fields that sit, in Unity's prefabs, on a text of their own component, with that text's field.
+        /// </summary>
+        private static readonly Dictionary<(Type, string), string> LocalizedTexts = new Dictionary<(Type, string), string>
+        {
+            [(typeof(UIStuffShort), "_stuffTextLocalized")] = "_stuffText",
+            [(typeof(UIStuffRow), "_stuffTextLocalized")] = "_stuffText",
+            [(typeof(UIBuildMenuButton), "_localize")] = "_titleText",
+            [(typeof(UIBuildMenuChainButton), "_localize")] = "_label",
+            [(typeof(BasePin), "_pinTitleLocalized")] = "_pinTitleTMP",
+            [(typeof(LinkFollower), "_followerTextLocalized")] = "_followerText",
+            [(typeof(LinkView), "_costTextLocalize")] = "_costText",
+        };
+
+        private static Component Text(Component component, FieldInfo field, bool isUI)
+        {
+            if (!(field.GetValue(component) is Component text) || text == null)
+                field.SetValue(component, text = Child(component.transform, Name(field), field.FieldType, isUI));
+            return text;
         }
 
         /// <summary>

@@ -103,7 +103,8 @@ namespace Tests
         private static UIResearchMenuItem Item(UIResearchMenu menu, string id) =>
             menu.GetComponentsInChildren<UIResearchMenuItem>().First(i => SceneKit.Get<ResearchConfigSO>(i, "_config").ID == id);
 
-        private static Color CostColor(UIResearchMenu menu) => SceneKit.Get<TextMeshProUGUI>(menu.GetComponentInChildren<UIStuffRow>(), "_stuffText").color;
+        private static Color CostColor(UIResearchMenu menu) =>
+            SceneKit.Get<I2.Loc.Localize>(menu.GetComponentInChildren<UIStuffRow>(), "_stuffTextLocalized").GetComponent<TextMeshProUGUI>().color;
 
         private static int Stock(string stuff) => DataManager.GraphData.GlobalStuffStorage["location.master"][DataManager.GetConfig<StuffType>(stuff)];
     }

@@ -154,6 +154,9 @@ namespace Tests
             var window = UI.GetWindowByType(WindowType.DemoEndWindow);
             Assert.True(UI.IsOpenedWindow(WindowType.DemoEndWindow));
             Assert.True(SceneKit.Get<VideoPlayer>(window, "_videoPlayer").isPlaying);
+            HostInput.Click(ButtonIn(window, "SteamButton"));
+            HostInput.Click(ButtonIn(window, "DiscordButton"));
+            Assert.Equal(new[] { "steam://store/STEAM_APP_ID", "https://chat.example/invite" }, Application.OpenedURLs);
 
             HostInput.Action("UIEscDown");
             GameRun.Seconds(3f);
