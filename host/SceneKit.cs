@@ -49,7 +49,12 @@ namespace Host
                     else if (fieldType == typeof(Transform) || fieldType == typeof(RectTransform))
                         field.SetValue(component, Go(Name(field), component.transform, isUI || fieldType == typeof(RectTransform)).transform);
                     else if (LocalizedTexts.TryGetValue((type, field.Name), out var textName))
-                        field.SetValue(component, Text(component, type.GetField(textName, FIELDS), isUI).gameObject.AddComponent<Localize>());
+                    {
+                        var textField = type.GetField(textName, FIELDS);
+                        if (!(textField.GetValue(component) is Component text) || text == null)
+                            textField.SetValue(component, text = Child(component.transform, Name(textField), textField.FieldType, isUI));
+                        field.SetValue(component, text.gameObject.AddComponent<Localize>());
+                    }
                     else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract && depth > 0)
                         field.SetValue(component, component.GetComponent(fieldType) ?? Wire(Child(component.transform, Name(field), fieldType, isUI), depth - 1));
                 }
@@ -70,13 +75,6 @@ namespace Host
             [(typeof(LinkFollower), "_followerTextLocalized")] = "_followerText",
             [(typeof(LinkView), "_costTextLocalize")] = "_costText",
         };
-
-        private static Component Text(Component component, FieldInfo field, bool isUI)
-        {
-            if (!(field.GetValue(component) is Component text) || text == null)
-                field.SetValue(component, text = Child(component.transform, Name(field), field.FieldType, isUI));
-            return text;
-        }
 
         /// <summary>
         /// Texts carry a RectTransform, and a Localize sits on the text it localizes, as in Unity's prefabs.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CALLENEX.Audio;
 using CALLENEX.Quests;
@@ -6,6 +7,7 @@ using CALLENEX.SoundText;
 using CALLENEX.UI;
 using Dreamteck.Splines;
 using Host;
+using Tokyo.Command;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -194,14 +196,14 @@ namespace Tests
         /// </summary>
         private static int WatchSoundTexts(float seconds)
         {
-            var last = new System.Collections.Generic.Dictionary<SoundTextItem, (Tokyo.Command.QueueCommand play, int steps)>();
-            var buildings = new System.Collections.Generic.HashSet<BaseConstruction>();
+            var last = new Dictionary<SoundTextItem, (QueueCommand play, int steps)>();
+            var buildings = new HashSet<BaseConstruction>();
             for (var i = 0; i < seconds * 60; i++)
             {
                 GameRun.Frames(1);
                 foreach (var item in ServiceLocator.Current.Get<SoundTextManager>().GetComponentsInChildren<SoundTextItem>(true))
                 {
-                    var play = SceneKit.Get<Tokyo.Command.QueueCommand>(item, "_sequence");
+                    var play = SceneKit.Get<QueueCommand>(item, "_sequence");
                     var steps = play?.GetCommandsList().Count ?? 0;
                     if (last.TryGetValue(item, out var before) && before.play != null && before.play != play) Assert.Equal(1, before.steps);
                     if (play != null && before.play != play) buildings.Add(item.Construction);
