@@ -152,10 +152,11 @@ public class BaseConstruction : MonoBehaviour
 
         switch (ProductionStatus)
         {
-            // Coming back from NoResources does not start production here, because StartProduction
-            // itself sets Normal just before it rolls a recipe; starting here would recurse.
+            // Coming back from NoResources or NoMaintenance does not start production here, because
+            // StartProduction itself sets Normal just before it rolls a recipe; starting here would
+            // recurse.
             case ProductionStatusType.Normal:
-                if (prevStatus == ProductionStatusType.NoResources)
+                if (prevStatus == ProductionStatusType.NoResources || prevStatus == ProductionStatusType.NoMaintenance)
                 {
                     break;
                 }
@@ -204,6 +205,7 @@ public class BaseConstruction : MonoBehaviour
         var productionStatusMessage = ProductionStatus == ProductionStatusType.Paused
             ? ProductionStatusMessageType.Normal
             : ProductionStatusMessageType.Paused;
+        handler.ToggleState = switchToProductionStatus == ProductionStatusType.Paused;
         
         SetProductionStatus(switchToProductionStatus, productionStatusMessage);
     }
@@ -367,11 +369,10 @@ public class BaseConstruction : MonoBehaviour
             rollIndex = recipeIndexes.First();
         }
 
-        // When every ready recipe comes after the last one, the last of them is taken, not the
-        // nearest one.
+        // When every ready recipe comes after the last one, the nearest of them is taken.
         if (biggerIndexCount == recipeIndexes.Count)
         {
-            rollIndex = recipeIndexes.Last();
+            rollIndex = recipeIndexes.First();
         }
 
         if (rollIndex == -1)

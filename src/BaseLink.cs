@@ -634,8 +634,8 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
     }
 
     /// <summary>
-    /// Water stops being an obstacle only after the research. The first water zone found is removed
-    /// from the list and the search ends there.
+    /// Water stops being an obstacle only after the research. Every water zone found is removed
+    /// from the list.
     /// </summary>
     private void ModifyOverlapCollidersList()
     {
@@ -653,7 +653,6 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
             {
                 _overlapCollidersList.Remove(overlapCollider);
                 _isOverlapWater = true;
-                return;
             }
         }
     }
@@ -990,12 +989,16 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
     
     public void OnIncomeStorageChange()
     {
+        if (InPin != null)
+        {
+            View.SetCornerStatus(PinType.In, InPin.HasStorageSpace(LinkStuffType));
+        }
+
         if (!IsReadyToTransfer(LinkStuffType))
         {
             return;
         }
         
-        View.SetCornerStatus(PinType.In, InPin.HasStorageSpace(LinkStuffType));
         OutPin?.RemoteStorageChange(LinkStuffType);
     }
 

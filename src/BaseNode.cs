@@ -278,8 +278,12 @@ public class BaseNode : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
     {
         GraphManager.OnGlobalChangesLockChange -= OnGlobalChangesLockChange;
 
-        if (isLocked && IsNodeDragged)
+        // A press that a lock cuts short before the node has moved ends as a drag, not as a click.
+        if (isLocked)
+        {
+            IsNodeDragged = true;
             OnNodeDragEnd();
+        }
     }
 
     private void UpdateLinksSpline()

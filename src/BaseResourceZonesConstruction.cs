@@ -160,8 +160,8 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
     }
 
     /// <summary>
-    /// Sorting by noise makes AddResourceTile plant in noise order instead of grid order. It runs
-    /// only after a node move, so the grid is sorted only once the node has moved.
+    /// Sorting by noise makes AddResourceTile plant in noise order instead of grid order. A rescan
+    /// rewrites the cells in grid order, so it runs again after each one that planting uses.
     /// </summary>
     private void ResortInRadiusTiles()
     {
@@ -210,6 +210,7 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
         if (_currentProductionRecipe.IsRenovation)
         {
             UpdateResourceZoneInRadius();
+            ResortInRadiusTiles();
             AddResourceTile();
         }
 
@@ -233,11 +234,11 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
         bool renovationFlag = false;
         bool miningFlag = false;
 
-        // When only renovation recipes exist and no cell is free, production stops with a storage
-        // status message.
+        // When only renovation recipes exist and no cell is free, production stops with a status
+        // message saying there is no space to renovate.
         if (productionRecipes.All(i => i.IsRenovation) && !HasEmptyResourcesTile)
         {
-            SetProductionStatusMessage(ProductionStatusMessageType.NoEmptySpaceInStorage);
+            SetProductionStatusMessage(ProductionStatusMessageType.NoEmptySpaceToRenovation);
             return finalList;
         }
         

@@ -209,9 +209,9 @@ public class NodeGenerator : MonoBehaviour
                 }
             }
 
-            // Right click, Escape or a global change lock cancels placement; this also runs after
-            // a placing click in the same frame, but then State is no longer Cursor.
-            if (isRightMouseDown || isEscPress || GraphManager.IsGlobalChangesLock)
+            // Right click, Escape or a global change lock cancels placement, unless a placing click
+            // in the same frame has already moved State on from Cursor.
+            if (State == NodeGeneratorStateType.Cursor && (isRightMouseDown || isEscPress || GraphManager.IsGlobalChangesLock))
             {
                 DestroyNode();
             }

@@ -37,9 +37,9 @@ public class NodeStencilHandler : MonoBehaviour
     
     private void OnBecameInvisible()
     {
-        // Only a taken ID goes back to the pool; the field is not reset, so the same ID is
-        // returned on every hide.
+        // Only a taken ID goes back to the pool, and the field is reset so it goes back once.
         var isOutOfList = _currentStencilIndex != DEFAULT_STENCIL_ID;
         if (isOutOfList) _stencilIndexCount.Add(_currentStencilIndex);
+        _currentStencilIndex = DEFAULT_STENCIL_ID;
     }
 }

@@ -14,7 +14,7 @@ public class ResourceZoneDataSO : BaseDataSO
     public TileBase TileBase;
     public TileBase NestedTileBase;
     /// <summary>
-    /// A zone with zero or fewer resources per tile counts as renovated.
+    /// A zone with resources on its tiles counts as renovated: its tiles are cut and planted again.
     /// </summary>
     public bool IsRenovated => ResourcesByTile > 0;
     public Color InfluenceDiameterColor;

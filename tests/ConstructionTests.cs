@@ -115,6 +115,10 @@ namespace Tests
             var tabs = inspector.GetComponentsInChildren<UISliderTabsElement>();
             HostInput.Click(tabs[0].GetComponent<Button>());
             Assert.Equal(ProductionStatusType.Paused, node.Construction.ProductionStatus);
+            HostInput.Action("UIEscDown");
+            Drag(node, node.Center, node.Center);
+            GameRun.Seconds(1);
+            tabs = inspector.GetComponentsInChildren<UISliderTabsElement>(); // reopened, showing the pause
             HostInput.Click(tabs[1].GetComponent<Button>());
             Assert.NotEqual(ProductionStatusType.Paused, node.Construction.ProductionStatus);
 

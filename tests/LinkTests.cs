@@ -144,6 +144,20 @@ namespace Tests
 
             Assert.Equal(ProductionStatusType.NoMaintenance, sawmill.Construction.ProductionStatus);
             Assert.Equal(10, Stock("stuff.fish"));
+
+            // Dropped within the depot's radius: the upkeep is delivered and one recipe takes its wood.
+            var camera = ServiceLocator.Current.Get<CameraManager>().MainCamera;
+            Vector2 from = camera.WorldToScreenPoint(sawmill.Center), to = camera.WorldToScreenPoint(sawmill.Center + new Vector2(-5, 0));
+            HostInput.MoveMouse(from);
+            sawmill.OnPointerDown(HostInput.Pointer(from));
+            HostInput.MoveMouse(to);
+            sawmill.OnDrag(HostInput.Pointer(to));
+            GameRun.Frames(1);
+            var wood = sawmill.Construction.IncomeStorage[DataManager.GetConfig<StuffType>("stuff.wood")];
+            sawmill.OnPointerUp(HostInput.Pointer(to));
+            Assert.Equal(ProductionStatusType.Normal, sawmill.Construction.ProductionStatus);
+            Assert.Equal(9, Stock("stuff.fish"));
+            Assert.Equal(wood - 2, sawmill.Construction.IncomeStorage[DataManager.GetConfig<StuffType>("stuff.wood")]);
         }
 
         [Fact]

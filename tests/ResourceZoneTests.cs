@@ -54,9 +54,13 @@ namespace Tests
             Assert.Equal(4, farm.Construction.OutcomeStorage[DataManager.GetConfig<StuffType>("stuff.grain")]);
             Assert.Equal(47, Tiles("resourcezone.field"));
 
+            // Planting takes the free cells in the order of their noise.
+            var quietest = SceneKit.Get<BaseResourceZonesConstruction.ResourceZoneRadiusTile[]>(farm.Construction, "_inRadiusTiles")
+                .Where(i => !i.HasTile && !i.IsUnreachable).OrderBy(i => i.NoiseFactor).Take(2).Select(i => i.Position).ToArray();
             Toggle(inspector, 0, 0);
             GameRun.Seconds(4.1f);
             Assert.Equal(49, Tiles("resourcezone.field"));
+            Assert.All(quietest, i => Assert.True(Zone("resourcezone.field").Tilemap.HasTile(i)));
         }
 
         [Fact]
