@@ -1,4 +1,5 @@
-// Stand-in for Unity Gaming Services' core and analytics (analytics service): an initialized flag, the opt-out and the custom events sent.
+// Stand-in for Unity Gaming Services' core and analytics (analytics service): a setup that answers a second later, the opt-out and the custom events sent (refused before the setup).
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -8,10 +9,16 @@ namespace Unity.Services.Core
     {
         public static bool Initialized { get; private set; }
 
-        public static Task InitializeAsync()
+        // The setup's requests answer a second later; the wait goes on frame by frame on the main thread.
+        public static async Task InitializeAsync()
         {
+            var answered = UnityEngine.Time.realtimeSinceStartup + 1f;
+            while (UnityEngine.Time.realtimeSinceStartup < answered)
+            {
+                await Task.Yield();
+            }
+
             Initialized = true;
-            return Task.CompletedTask;
         }
 
         public static void ResetForTest()
@@ -45,7 +52,12 @@ namespace Unity.Services.Analytics
 
         public void CustomData(string eventName, IDictionary<string, object> eventParams)
         {
-            if (Core.UnityServices.Initialized && !IsOptedOut)
+            if (!Core.UnityServices.Initialized)
+            {
+                throw new InvalidOperationException("Unity Services are not initialized: await UnityServices.InitializeAsync() first.");
+            }
+
+            if (!IsOptedOut)
             {
                 _events.Add((eventName, new Dictionary<string, object>(eventParams)));
             }

@@ -8,7 +8,7 @@ namespace CALLENEX.Services
 {
     public class UnityAnalyticsService : BaseService, IAnalyticsService
     {
-        public void Init()
+        public async void Init()
         {
             if(IsInitialized)
                 return;
@@ -18,8 +18,8 @@ namespace CALLENEX.Services
             
             try
             {
-                UnityServices.InitializeAsync();
-                // Set as soon as the init call returns without throwing.
+                await UnityServices.InitializeAsync();
+                // Set once the services' setup has finished; until then quest events are not sent.
                 IsInitialized = true;
             }
             catch (Exception e)

@@ -1,8 +1,9 @@
-// Stand-in for Unity's player loop (engine, not rebuilt): the host's entry that runs frames, destroys marked objects, resets.
+// Stand-in for Unity's player loop (engine, not rebuilt): the host's entry that runs frames and the main thread's posted work, destroys marked objects, resets.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -15,17 +16,21 @@ namespace UnityEngine
         private static readonly List<Component> _deferred = new List<Component>();
         private static int _deferDepth;
         internal static bool _resetting;
+        private static readonly MainThreadContext _mainThread = new MainThreadContext();
 
         public static bool QuitRequested { get; internal set; }
 
-        // One frame: scene operations, Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, destruction.
+        // One frame: scene operations, Start, FixedUpdate, Update, what was posted to the main thread (an await's
+        // continuation), coroutines, LateUpdate, end of frame, destruction. The main thread keeps the engine's context.
         public static void Step(float deltaTime)
         {
+            SynchronizationContext.SetSynchronizationContext(_mainThread);
             Time.Advance(deltaTime);
             SceneManager.ProcessPending();
             RunStarts();
             Broadcast("FixedUpdate");
             Broadcast("Update");
+            _mainThread.Run();
             Coroutine.Tick(false);
             Broadcast("LateUpdate");
             Coroutine.Tick(true);
@@ -54,6 +59,7 @@ namespace UnityEngine
             _deferred.Clear();
             _deferDepth = 0;
             Coroutine.Clear();
+            _mainThread.Clear();
             SceneManager.Clear();
             Time.Reset();
             QuitRequested = false;
@@ -186,6 +192,44 @@ namespace UnityEngine
             var components = _deferred.ToArray();
             _deferred.Clear();
             foreach (var component in components) Lifecycle.Refresh(component);
+        }
+    }
+
+    // Unity's main-thread synchronization context: what is posted to it runs once a frame, on the main thread.
+    internal sealed class MainThreadContext : SynchronizationContext
+    {
+        private readonly List<(SendOrPostCallback Callback, object State)> _posted = new List<(SendOrPostCallback Callback, object State)>();
+
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            lock (_posted) _posted.Add((d, state));
+        }
+
+        // What is posted while these run waits for the next frame; an exception is logged and the rest go on.
+        internal void Run()
+        {
+            (SendOrPostCallback Callback, object State)[] posted;
+            lock (_posted)
+            {
+                posted = _posted.ToArray();
+                _posted.Clear();
+            }
+            foreach (var (callback, state) in posted)
+            {
+                try
+                {
+                    callback(state);
+                }
+                catch (Exception exception)
+                {
+                    Debug.LogException(exception);
+                }
+            }
+        }
+
+        internal void Clear()
+        {
+            lock (_posted) _posted.Clear();
         }
     }
 
