@@ -82,7 +82,7 @@ public class LocalizationManager : MonoBehaviour, IMPTService, ILocalizationPara
             return term;
         }
 
-        if (translation.StartsWith("{[") && translation.EndsWith("]}"))
+        if (translation.StartsWith("{[") && translation.IndexOf("]}", StringComparison.Ordinal) == translation.Length - 2)
         {
             return GetLatestNestedTerm(translation.Substring(2, translation.Length - 4));
         }

@@ -182,8 +182,9 @@ namespace CALLENEX.Audio
                 yield break;
             }
 
-            // Realtime waiting keeps sources returning to the pool while timeScale is 0.
-            yield return new WaitForSecondsRealtime(audioSource.clip.length);
+            // Realtime waiting keeps sources returning to the pool while timeScale is 0. The pitch
+            // stretches or shortens the playback.
+            yield return new WaitForSecondsRealtime(audioSource.clip.length / audioSource.pitch);
 
             callback();
         }

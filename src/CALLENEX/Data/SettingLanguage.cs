@@ -18,9 +18,7 @@ namespace CALLENEX.Data
             var systemLanguage = Application.systemLanguage.ToString();
             if (allSupportedLanguages.Contains(systemLanguage))
             {
-                // The exact-name check passes first, but FindIndex uses Contains, so an earlier
-                // language whose name includes the system name would be picked instead.
-                return allSupportedLanguages.FindIndex(i => i.Contains(systemLanguage));
+                return allSupportedLanguages.IndexOf(systemLanguage);
             }
 
             // Falls back to the first language when the system language is not supported.

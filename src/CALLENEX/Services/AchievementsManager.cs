@@ -40,7 +40,7 @@ namespace CALLENEX.Services
             //In case DataStorage was not yet loaded, cache the achievements
             var cachedAchievements = EnvConfig.GetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE");
             // IDs already in the cache are not appended again.
-            if (cachedAchievements.Contains(achievementsData.ID))
+            if (Array.IndexOf(cachedAchievements.Split(";"), achievementsData.ID) >= 0)
             {
                 return;
             }
