@@ -100,6 +100,21 @@ namespace Tests
             Assert.Equal(new[] { "1/1", "0/2" }, Counts(Trackers()[0])); // the sawmill built before the restart
         }
 
+        [Fact]
+        public void ASaveWithoutAnEntryForAnObjectiveLoadsItFromZeroAndStoredEventsCompleteItAtLoad()
+        {
+            GameRun.StartPlaying();
+            ResearchTests.RestartWithStartQuestDone(save =>
+            {
+                save["Quests"]["ActiveQuests"].First(q => (string)q["ID"] == "quest.sawmill")["Objectives"] = new JArray(new JObject { ["ID"] = 0, ["Amount"] = 1 });
+                var plank = new JObject { ["EventType"] = 1, ["EventID"] = new JArray("stuff.planks"), ["LocationID"] = "location.master" };
+                save["Quests"]["CollectedEvents"] = new JArray(plank, plank.DeepClone());
+            });
+            Assert.False(InputManager.IsBlocked);
+            Assert.True(DataManager.GetConfig<QuestDataSO>("quest.sawmill").IsComplete);
+            Assert.Equal("quest.endgame", Trackers()[0].name);
+        }
+
         private static UIManager Ui => ServiceLocator.Current.Get<UIManager>();
 
         private static UIQuestPanelQuest[] Trackers() => Ui.GetPanelByType(PanelType.QuestPanel).GetComponentsInChildren<UIQuestPanelQuest>();

@@ -394,8 +394,8 @@ namespace CALLENEX.Quests
                     
                     for (int i = 0; i < quest.Objectives.Count; i++)
                     {
-                        // Throws if the save lacks an entry for this objective index.
-                        int actualValue = questSchema == null ? 0 : questSchema.Objectives.Find(x => x.ID == i).Amount;
+                        // An objective that the save has no entry for (added to the asset since) starts at 0.
+                        int actualValue = questSchema == null ? 0 : questSchema.Objectives.Find(x => x.ID == i)?.Amount ?? 0;
                         quest.Objectives[i].Amount = actualValue;
                         fixedCollectedEvents.Add(quest.Objectives[i].TargetEvent);
                     }
