@@ -96,8 +96,33 @@ namespace Tests
             Assert.Equal(new[] { "0/1", "0/1", "3/3" }, Counts(Trackers()[0]));
             var forester = GameRun.Build("construction.forester", new Vector2(-12, 6));
             Link(Pin(forester, PinType.Out), Pin(Storage, PinType.In));
+            GameRun.Seconds(1f);
             Assert.Equal("quest.sawmill", Trackers()[0].name);
             Assert.Equal(new[] { "1/1", "0/2" }, Counts(Trackers()[0])); // the sawmill built before the restart
+        }
+
+        [Fact]
+        public void QuestsCompletingInOnePassAreHandledOnceAndTheNextQuestWaitsForTheTrackerToHide()
+        {
+            GameRun.StartPlaying();
+            var depot = GameRun.Build("construction.storage", new Vector2(-12, -2));
+            var sawmill = GameRun.Build("construction.sawmill", new Vector2(-6, -2));
+            Link(Pin(depot, PinType.Out), Pin(sawmill, PinType.In));
+            Link(Pin(sawmill, PinType.Out), Pin(Storage, PinType.In));
+            GameRun.Seconds(20f); // planks stored for the sawmill quest, more than its start spends
+            var forester = GameRun.Build("construction.forester", new Vector2(-12, 6));
+            Link(Pin(forester, PinType.Out), Pin(Storage, PinType.In));
+            var main = Trackers()[0];
+            Assert.Equal("quest.start", main.name); // hides before the sawmill quest is shown
+
+            // One pass completes the research menu's quest and the sawmill quest (a stored plank behind); the first one's
+            // follow-up starts a nested pass that hands the sawmill quest on before the outer pass reaches it.
+            HostInput.Action("OpenResearchWindow");
+            GameRun.Seconds(1f);
+            Assert.Equal("quest.endgame", main.name);
+            HostInput.Action("QuickSave");
+            Assert.Equal(new[] { "quest.camera", "quest.social", "quest.island", "quest.researchstorage", "quest.endgame" },
+                JObject.Parse(File.ReadAllText(Path.Combine(GameRun.DataPath, "quicksave.sav")))["Quests"]["ActiveQuests"].Select(i => (string)i["ID"]));
         }
 
         [Fact]

@@ -237,9 +237,13 @@ namespace CALLENEX.Quests
                 HandleObjective(objective);
             }
 
-            // Iterates a copy because completing a quest removes it and may add the next one.
+            // Iterates a copy because completing a quest removes it and may add the next one; a quest
+            // that a nested pass (started by a follow-up quest) already completed is skipped.
             foreach (var quest in _activeQuests.ToList())
             {
+                if (!_activeQuests.Contains(quest))
+                    continue;
+                
                 MarkQuestUpdated(quest);
                 if (!quest.IsComplete)
                 {

@@ -53,11 +53,13 @@ namespace CALLENEX.UI
         {
             _questsQueue.Enqueue(quest);
             
+            // A hidden tracker shows the quest at once; otherwise it waits in the queue until the
+            // shown quest completes and its hide shows the next.
             if (!gameObject.activeInHierarchy)
             {
                 gameObject.SetActive(true);   
+                ShowQuestPanel();
             }
-            ShowQuestPanel();
         }
 
         private void OnQuestUpdated(QuestDataSO quest)
@@ -129,7 +131,12 @@ namespace CALLENEX.UI
         private IEnumerator DelayedShowAnimation()
         {
             yield return new WaitForEndOfFrame();
-            _anim.Show();
+            // A quest that completed in the meantime is already hiding; showing it would stop that
+            // hide, whose end shows the next quest.
+            if (!_activeQuest.IsComplete)
+            {
+                _anim.Show();
+            }
         }
 
         private void SetLocationSection()
