@@ -71,14 +71,14 @@ namespace CALLENEX.UI
                 return;
             }
             
-            for (var i = 0; i < quest.Objectives.Count; i++)
+            // Only visible objectives have views, so they are paired with the visible objectives by
+            // index, as ShowQuestPanel built them.
+            var visibleObjectives = quest.Objectives.Where(i => i.TargetEvent.EventType != QuestEventType.HiddenObjective).ToList();
+            for (var i = 0; i < visibleObjectives.Count; i++)
             {
-                // Only visible objectives have views, so the index is bounded by the view count.
-                // Because hidden objectives are filtered out, indices can pair the wrong objective
-                // with a view.
                 if (_questPanelObjectives.Count > i)
                 {
-                    _questPanelObjectives[i].UpdateObjective(quest.Objectives[i]);
+                    _questPanelObjectives[i].UpdateObjective(visibleObjectives[i]);
                 }
             }
         }
