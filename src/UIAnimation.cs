@@ -122,11 +122,11 @@ public class UIAnimation : MonoBehaviour
         // Stops any running tween first so two animations never drive the same rect.
         KillAllCommands();
 
-        // A zero duration jumps straight to the end state and returns early; the callback is not
-        // called on this path.
+        // A zero duration jumps straight to the end state and completes at once, with no command.
         if (Mathf.Approximately(duration, 0f))
         {
             _target.anchoredPosition = toAP;
+            callback?.Invoke(null);
             return;
         }
 
@@ -142,6 +142,7 @@ public class UIAnimation : MonoBehaviour
         if (Mathf.Approximately(duration, 0f))
         {
             _target.localScale = new Vector3(toScale, toScale, 1f);
+            callback?.Invoke(null);
             return;
         }
 
@@ -160,6 +161,7 @@ public class UIAnimation : MonoBehaviour
             // A CanvasGroup is added here too so an immediate fade works on a rect that has none.
             if (canvasGroup == null) canvasGroup = _target.gameObject.AddComponent<CanvasGroup>();
             canvasGroup.alpha = to;
+            callback?.Invoke(null);
             return;
         }
 
