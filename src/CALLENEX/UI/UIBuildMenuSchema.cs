@@ -43,7 +43,7 @@ namespace CALLENEX.UI
             
             var arrowPairs = new List<ArrowPair>();
             // Get construction tree
-            var constructionsTree = GenerateConstructionsTree(chainResultConfig, null);
+            var constructionsTree = GenerateConstructionsTree(chainResultConfig, null, treeDepth);
             
             // Level 0 holds only the chosen product; ConvertToFlatList fills levels from 1 onward.
             var convertedList = new List<List<List<ConstructionData>>> {new List<List<ConstructionData>>{new List<ConstructionData> { constructionsTree.Construction } } };
@@ -115,16 +115,17 @@ namespace CALLENEX.UI
         
         /// <summary>
         /// Recursively gathers every non-gameplay construction in the current location that outputs
-        /// one of this construction's input types. There is no cycle check, so a loop in the
-        /// recipes would recurse without end.
+        /// one of this construction's input types, down to the levels that the schema shows, so a
+        /// loop in the recipes ends there too.
         /// </summary>
-        private ConstructionTree GenerateConstructionsTree(ConstructionData constructionConfig, StuffType outStuffType)
+        private ConstructionTree GenerateConstructionsTree(ConstructionData constructionConfig, StuffType outStuffType, int treeDepth)
         {
             var constructionTree = new ConstructionTree
             {
                 Construction = constructionConfig,
                 OutStuffType = outStuffType
             };
+            if (treeDepth <= 1) return constructionTree;
             foreach (var pinIn in constructionConfig.PinsIn.Where(i => i.StuffType != DataManager.StuffTypes.Any))
             {
                 var constructions = DataManager.DataStorage.Constructions
@@ -133,7 +134,7 @@ namespace CALLENEX.UI
                     
                 foreach (var c in constructions)
                 {
-                    var tree = GenerateConstructionsTree(c, pinIn.StuffType);
+                    var tree = GenerateConstructionsTree(c, pinIn.StuffType, treeDepth - 1);
                     constructionTree.ChildConstructions.Add(tree);
                 }
             }
