@@ -84,7 +84,6 @@ public class UIRecipeInspectorWidget : UIBaseInspectorWidget
     
     /// <summary>
     /// A row is hidden when any input or output uses a stuff whose pin on the node is still locked.
-    /// The output check is inside the input loop, so a recipe with no inputs is never hidden.
     /// </summary>
     private void HideLockedRecipes()
     {
@@ -95,10 +94,8 @@ public class UIRecipeInspectorWidget : UIBaseInspectorWidget
         
         foreach (var recipeRow in _recipesRows)
         {
-            if (recipeRow.Recipe.In.Any(i => 
-                    lockedStuffs.Contains(i.Stuff) || 
-                        recipeRow.Recipe.Out.Any(x => lockedStuffs.Contains(x.Stuff))
-                )
+            if (recipeRow.Recipe.In.Any(i => lockedStuffs.Contains(i.Stuff)) || 
+                recipeRow.Recipe.Out.Any(x => lockedStuffs.Contains(x.Stuff))
             )
             {
                 recipeRow.gameObject.SetActive(false);
