@@ -53,7 +53,7 @@ namespace CALLENEX.UI
                 row.Setting.OnValueUpdate -= OnOptionValueUpdate;
             }
             
-            // The game stays paused after closing; resuming is left to the player.
+            // Pause toggles: with the game paused it resumes the speed kept from before the pause.
             GameManager.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
         }
 
