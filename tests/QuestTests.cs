@@ -140,25 +140,6 @@ namespace Tests
             Assert.Equal("quest.endgame", Trackers()[0].name);
         }
 
-        [Fact]
-        public void InTheDemoOneOpeningOfTheResearchMenuCountsForOneQuestOnly()
-        {
-            Action demo = () => SceneKit.Set(AssetLoader.Get("DataStorage"), "AvailableContent", AssetLoader.Get("content.demo"));
-            GameRun.StartPlaying(beforeFrames: demo);
-            ResearchTests.RestartWithStartQuestDone(save => save["Quests"]["ActiveQuests"].First(q => (string)q["ID"] == "quest.sawmill")["Objectives"] =
-                new JArray(new JObject { ["ID"] = 0 }, new JObject { ["ID"] = 1, ["Amount"] = 2 }), beforeFrames: demo);
-            HostInput.Action("OpenResearchWindow");
-            GameRun.Frames(2);
-            HostInput.Action("UIEscDown");
-            Assert.True(DataManager.GetConfig<QuestDataSO>("quest.researchmenu").IsComplete);
-
-            GameRun.Build("construction.sawmill", new Vector2(-6, -2)); // the sawmill quest's last objective; the demo's last quest follows
-            GameRun.Seconds(1f);
-            Assert.False(DataManager.GetConfig<QuestDataSO>("quest.demoend").IsComplete);
-            Assert.Equal("quest.demoend", Trackers()[0].name);
-            Assert.Equal(new[] { "0/1" }, Counts(Trackers()[0]));
-        }
-
         private static UIManager Ui => ServiceLocator.Current.Get<UIManager>();
 
         private static UIQuestPanelQuest[] Trackers() => Ui.GetPanelByType(PanelType.QuestPanel).GetComponentsInChildren<UIQuestPanelQuest>();

@@ -85,7 +85,7 @@ namespace Tests
         /// Quick-saves the running game, marks quest.start done in that save as the game writes it after the quest
         /// (the main arc on its next quest), lets <paramref name="edit"/> change it further and starts again from it.
         /// </summary>
-        internal static void RestartWithStartQuestDone(Action<JObject> edit = null, bool share = false, Action beforeFrames = null)
+        internal static void RestartWithStartQuestDone(Action<JObject> edit = null, bool share = false)
         {
             HostInput.Action("QuickSave");
             var path = Path.Combine(GameRun.DataPath, "quicksave.sav");
@@ -95,7 +95,7 @@ namespace Tests
             main["Objectives"] = new JArray(new JObject(), new JObject { ["ID"] = 1 });
             edit?.Invoke(save);
             File.WriteAllText(path, save.ToString());
-            GameRun.StartPlaying(GameRun.DataPath, share, beforeFrames);
+            GameRun.StartPlaying(GameRun.DataPath, share);
         }
 
         private static UIManager Ui => ServiceLocator.Current.Get<UIManager>();

@@ -214,12 +214,10 @@ namespace CALLENEX.Quests
 
                     _collectedQuestEvents.Add(questEvent);
                     isOk = true;
+                    // The break leaves only the current arc, so the same event may be added once
+                    // per arc that needs it.
                     break;
                 }
-
-                // Stored once, even when quests of several arcs wait for it.
-                if (isOk)
-                    break;
             }
 
             if (!isOk)
