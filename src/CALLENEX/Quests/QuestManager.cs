@@ -237,9 +237,13 @@ namespace CALLENEX.Quests
                 HandleObjective(objective);
             }
 
-            // Iterates a copy because completing a quest removes it and may add the next one.
+            // Iterates a copy because completing a quest removes it and may add the next one; a quest
+            // that a nested pass (started by a follow-up quest) already completed is skipped.
             foreach (var quest in _activeQuests.ToList())
             {
+                if (!_activeQuests.Contains(quest))
+                    continue;
+                
                 MarkQuestUpdated(quest);
                 if (!quest.IsComplete)
                 {
@@ -394,8 +398,8 @@ namespace CALLENEX.Quests
                     
                     for (int i = 0; i < quest.Objectives.Count; i++)
                     {
-                        // Throws if the save lacks an entry for this objective index.
-                        int actualValue = questSchema == null ? 0 : questSchema.Objectives.Find(x => x.ID == i).Amount;
+                        // An objective that the save has no entry for (added to the asset since) starts at 0.
+                        int actualValue = questSchema == null ? 0 : questSchema.Objectives.Find(x => x.ID == i)?.Amount ?? 0;
                         quest.Objectives[i].Amount = actualValue;
                         fixedCollectedEvents.Add(quest.Objectives[i].TargetEvent);
                     }

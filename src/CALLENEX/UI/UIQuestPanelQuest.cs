@@ -53,11 +53,13 @@ namespace CALLENEX.UI
         {
             _questsQueue.Enqueue(quest);
             
+            // A hidden tracker shows the quest at once; otherwise it waits in the queue until the
+            // shown quest completes and its hide shows the next.
             if (!gameObject.activeInHierarchy)
             {
                 gameObject.SetActive(true);   
+                ShowQuestPanel();
             }
-            ShowQuestPanel();
         }
 
         private void OnQuestUpdated(QuestDataSO quest)
@@ -69,14 +71,14 @@ namespace CALLENEX.UI
                 return;
             }
             
-            for (var i = 0; i < quest.Objectives.Count; i++)
+            // Only visible objectives have views, so they are paired with the visible objectives by
+            // index, as ShowQuestPanel built them.
+            var visibleObjectives = quest.Objectives.Where(i => i.TargetEvent.EventType != QuestEventType.HiddenObjective).ToList();
+            for (var i = 0; i < visibleObjectives.Count; i++)
             {
-                // Only visible objectives have views, so the index is bounded by the view count.
-                // Because hidden objectives are filtered out, indices can pair the wrong objective
-                // with a view.
                 if (_questPanelObjectives.Count > i)
                 {
-                    _questPanelObjectives[i].UpdateObjective(quest.Objectives[i]);
+                    _questPanelObjectives[i].UpdateObjective(visibleObjectives[i]);
                 }
             }
         }
@@ -129,7 +131,12 @@ namespace CALLENEX.UI
         private IEnumerator DelayedShowAnimation()
         {
             yield return new WaitForEndOfFrame();
-            _anim.Show();
+            // A quest that completed in the meantime is already hiding; showing it would stop that
+            // hide, whose end shows the next quest.
+            if (!_activeQuest.IsComplete)
+            {
+                _anim.Show();
+            }
         }
 
         private void SetLocationSection()
