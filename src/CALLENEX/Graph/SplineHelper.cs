@@ -20,11 +20,11 @@ namespace CALLENEX.Graph
 
             // Tangent length is half the larger axis distance, clamped to the range 0.5 to 70. For
             // example, ends 10 apart horizontally and 4 vertically give a length of 5.
-            float freeForce = Mathf.Clamp(Mathf.Max(projectionDistance.x, projectionDistance.y) * 0.5f, 0.5f, 70);
-            Vector3 leftTangent = new Vector3(p0.position.x - 1 * freeForce, p0.position.y, p0.position.z);
-            Vector3 rightTangent = new Vector3(p0.position.x + 1 * freeForce, p0.position.y, p0.position.z);
-            Vector3 leftTangentEnd = new Vector3(p1.position.x + -1 * freeForce, p1.position.y, p1.position.z);
-            Vector3 rightTangentEnd = new Vector3(p1.position.x - -1 * freeForce, p1.position.y, p1.position.z);
+            float tangentLength = Mathf.Clamp(Mathf.Max(projectionDistance.x, projectionDistance.y) * 0.5f, 0.5f, 70);
+            Vector3 leftTangent = new Vector3(p0.position.x - tangentLength, p0.position.y, p0.position.z);
+            Vector3 rightTangent = new Vector3(p0.position.x + tangentLength, p0.position.y, p0.position.z);
+            Vector3 leftTangentEnd = new Vector3(p1.position.x - tangentLength, p1.position.y, p1.position.z);
+            Vector3 rightTangentEnd = new Vector3(p1.position.x + tangentLength, p1.position.y, p1.position.z);
 
             p0.SetTangentPosition(leftTangent);
             p0.SetTangent2Position(rightTangent);
@@ -40,8 +40,7 @@ namespace CALLENEX.Graph
         {
             float dx = Mathf.Max(p0.position.x, p1.position.x) - Mathf.Min(p0.position.x, p1.position.x);
             float dy = Mathf.Max(p0.position.y, p1.position.y) - Mathf.Min(p0.position.y, p1.position.y);
-            Vector2 result = new Vector2(dx, dy);
-            return result;
+            return new Vector2(dx, dy);
         }
 
         private static void SetSampleRate(SplineComputer computer, SplinePoint p0, SplinePoint p1, Vector2 projectionDistance)
