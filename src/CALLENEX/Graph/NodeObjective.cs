@@ -54,19 +54,17 @@ namespace CALLENEX.Graph
 
             _container.localPosition = new Vector3(halfW, -halfH);
 
-            //1
             _titleLocalize.Term = _nodeConfig.LocTerm();
             _titleRect.anchoredPosition = new Vector2(0, -halfH);
 
-            //2
-            Vector3 borderP0 = new Vector3(halfW - 0.5f, halfH);
-            Vector3 borderP1 = new Vector3(halfW - 0.03f, halfH - 0.5f);
-            Vector3 borderP2 = new Vector3(halfW - 0.03f, -halfH + 0.5f);
-            Vector3 borderP3 = new Vector3(halfW - 0.5f, -halfH + 0.08f);
-            Vector3 borderP4 = new Vector3(-halfW + 0.5f, -halfH + 0.08f);
-            Vector3 borderP5 = new Vector3(-halfW + 0.03f, -halfH + 0.5f);
-            Vector3 borderP6 = new Vector3(-halfW + 0.03f, halfH - 0.5f);
-            Vector3 borderP7 = new Vector3(-halfW + 0.5f, halfH);
+            Vector3 borderP0 = new Vector3(halfW - RADIUS, halfH);
+            Vector3 borderP1 = new Vector3(halfW - LEFT_RIGHT_OFFSET, halfH - RADIUS);
+            Vector3 borderP2 = new Vector3(halfW - LEFT_RIGHT_OFFSET, -halfH + RADIUS);
+            Vector3 borderP3 = new Vector3(halfW - RADIUS, -halfH + BOTTOM_OFFSET);
+            Vector3 borderP4 = new Vector3(-halfW + RADIUS, -halfH + BOTTOM_OFFSET);
+            Vector3 borderP5 = new Vector3(-halfW + LEFT_RIGHT_OFFSET, -halfH + RADIUS);
+            Vector3 borderP6 = new Vector3(-halfW + LEFT_RIGHT_OFFSET, halfH - RADIUS);
+            Vector3 borderP7 = new Vector3(-halfW + RADIUS, halfH);
 
             Vector3 center1 = new Vector3(-0.25f, 0);
             Vector3 center2 = new Vector3(0.25f, 0);
