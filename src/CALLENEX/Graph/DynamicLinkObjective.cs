@@ -45,18 +45,18 @@ namespace CALLENEX.Graph
             }
         }
 
-        private BaseNode FindTargetNode(ConstructionData constructionIDType, bool isNearestNode)
+        private BaseNode FindTargetNode(ConstructionData constructionType, bool isNearestNode)
         {
             if (!isNearestNode)
             {
-                return DataManager.GraphData.GetLastCreatedNode(constructionIDType);
+                return DataManager.GraphData.GetLastCreatedNode(constructionType);
             }
             else
             {
-                var nodesByType = DataManager.GraphData.GetNodesByConstructionType(constructionIDType);
+                var nodesByType = DataManager.GraphData.GetNodesByConstructionType(constructionType);
                 if (nodesByType.Count == 0)
                 {
-                    Debug.LogError($"DynamicLinkObjective>Error: Cant find {constructionIDType} node");
+                    Debug.LogError($"DynamicLinkObjective>Error: Cant find {constructionType} node");
                     return null;
                 }
                 // Nearest means closest to this objective's position, which itself moves to the

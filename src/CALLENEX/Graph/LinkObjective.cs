@@ -59,8 +59,8 @@ namespace CALLENEX.Graph
 
             // Hides about half a unit at each end so the dotted line does not draw under the
             // nodes.
-            const float ZOOM_OFFSET = 1f;
-            Vector2 clipRange = SplineHelper.GetClipRangeByOffset(_computer.CalculateLength(), ZOOM_OFFSET);
+            const float CLIP_OFFSET = 1f;
+            Vector2 clipRange = SplineHelper.GetClipRangeByOffset(_computer.CalculateLength(), CLIP_OFFSET);
             _renderer.SetClipRange(clipRange.x, clipRange.y);
             _renderer.RebuildImmediate();
         }
