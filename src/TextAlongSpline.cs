@@ -49,8 +49,8 @@ public class TextAlongSpline : MonoBehaviour
         float linearSplinePos = (float) _splineFollower.result.percent * _linkLength;
         // Both factors rise from 0 to 1 over the first and last two units of the link; their
         // product is the alpha, so the label is invisible at either end.
-        float distanceFromToStart = Mathf.Clamp(linearSplinePos, 0, 2) / 2;
-        float distanceFromToEnd = Mathf.Clamp(_linkLength - linearSplinePos, 0, 2) / 2;
+        float startFade = Mathf.Clamp(linearSplinePos, 0, 2) / 2;
+        float endFade = Mathf.Clamp(_linkLength - linearSplinePos, 0, 2) / 2;
 
         for (var charIdx = 0; charIdx < charCount; charIdx++)
         {
@@ -75,7 +75,7 @@ public class TextAlongSpline : MonoBehaviour
             sourceVertices[vertexIndex + 3] += -charMidBaselinePos;
 
             // Computed but not used by the matrix placement.
-            float zeroToOnePos = ((float) charMidBaselinePos.x - minX) / (maxX - minX);
+            float zeroToOnePos = (charMidBaselinePos.x - minX) / (maxX - minX);
             Matrix4x4 matrix = ComputeTransformationMatrix(charMidBaselinePos, zeroToOnePos, textInfo, charIdx);
 
             sourceVertices[vertexIndex + 0] = matrix.MultiplyPoint3x4(sourceVertices[vertexIndex + 0]);
@@ -85,7 +85,7 @@ public class TextAlongSpline : MonoBehaviour
 
             var color = (Color32)_textComponent.color;
             // Alpha 1 x 0.5 gives 127, half transparent.
-            color.a = (byte)((distanceFromToStart * distanceFromToEnd) * 255f);
+            color.a = (byte)((startFade * endFade) * 255f);
             vertexColorsBuffer[vertexIndex + 0] = color;
             vertexColorsBuffer[vertexIndex + 1] = color;
             vertexColorsBuffer[vertexIndex + 2] = color;
@@ -98,7 +98,7 @@ public class TextAlongSpline : MonoBehaviour
     private Matrix4x4 ComputeTransformationMatrix(Vector3 charMidBaselinePos, float zeroToOnePos, TMP_TextInfo textInfo, int charIdx)
     {
         // Converts the glyph's x offset to spline percent; a glyph 0.7 left on a 10 long link sits
-        // 0.1 further along.
+        // 0.1 nearer the spline start.
         var distanceToSplineStart = (-charMidBaselinePos.x + HORIZONTAL_OFFSET) / (_linkLength);
 
         var percentThroughSpline = (float) _splineFollower.result.percent - distanceToSplineStart;
