@@ -111,7 +111,7 @@ public class LinkView : MonoBehaviour
             MaxPercentRange = 1,
             MinPercentRange = 0,
             CenterPercent = 0.5f,
-            LowAlphaChanel = 0,
+            LowAlphaChannel = 0,
             Range = 1;
         
         // Hidden text: key 3 gets alpha 1, so the link shows through where the text was.
@@ -124,14 +124,14 @@ public class LinkView : MonoBehaviour
         }
 
         var length = _computer.CalculateLength();
-        var textLenght = _costText.rectTransform.rect;
-        var glyphRaycastLength = textLenght.width < textLenght.height ? textLenght.height : textLenght.width;
+        var textRect = _costText.rectTransform.rect;
+        var textLength = textRect.width < textRect.height ? textRect.height : textRect.width;
         // Gap size as a fraction of link length: a text 2 units on its longest side plus Range 1
         // on a 30 unit link gives 0.1, so the gap runs from 0.45 to 0.55.
-        var offsetPercent = (glyphRaycastLength + Range) / length;
+        var offsetPercent = (textLength + Range) / length;
         var keys = _renderer.colorModifier.keys;
         var color = _renderer.colorModifier.keys[TextKeyIndex].color;
-        color.a = LowAlphaChanel;
+        color.a = LowAlphaChannel;
         keys[TextKeyIndex].color = color;
         keys[TextKeyIndex].start = CenterPercent - offsetPercent / 2;
         keys[TextKeyIndex].end = CenterPercent + offsetPercent / 2;
