@@ -18,7 +18,7 @@ using Random = UnityEngine.Random;
 /// </summary>
 public class LinkFollower : MonoBehaviour
 {
-    private CompositeDisposable _triggerObsrv = new CompositeDisposable();
+    private CompositeDisposable _triggerSubscriptions = new CompositeDisposable();
     private const float FOLLOWER_BUMP_DELAY = 1.5f;
 
     [field: SerializeField] public TextAlongSpline TextAlongSpline { get; private set; }
@@ -60,18 +60,18 @@ public class LinkFollower : MonoBehaviour
         _followerCollider
             .OnTriggerEnter2DAsObservable()
             .Subscribe(coll => OnTriggerEnter?.Invoke(coll))
-            .AddTo(_triggerObsrv);
+            .AddTo(_triggerSubscriptions);
         
         _followerCollider
             .OnTriggerExit2DAsObservable()
             .Subscribe(coll => OnTriggerExit?.Invoke(coll))
-            .AddTo(_triggerObsrv);
+            .AddTo(_triggerSubscriptions);
     }
 
     private void OnDisable()
     {
         // Clear, not Dispose, keeps the CompositeDisposable usable for the next OnEnable.
-        _triggerObsrv?.Clear();
+        _triggerSubscriptions?.Clear();
         _follower.onEndReached -= OnEndReached;
     }
 
