@@ -20,26 +20,26 @@ public class NodeStencilHandler : MonoBehaviour
     /// <summary>
     /// The pool holds IDs 3 to 252 and is shared by all instances; 0 means no ID has been taken.
     /// </summary>
-    private static readonly List<int> _stencilIndexCount = Enumerable.Range(3, 250).ToList();
+    private static readonly List<int> _freeStencilIndices = Enumerable.Range(3, 250).ToList();
     private int _currentStencilIndex;
 
     private void OnBecameVisible()
     {
         // With an empty pool the ID stays as before and no materials are changed.
-        if (_stencilIndexCount.Count == 0) return;
-        _currentStencilIndex = _stencilIndexCount.First();
+        if (_freeStencilIndices.Count == 0) return;
+        _currentStencilIndex = _freeStencilIndices.First();
         _productionStatusMaskRenderer.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
         _noResourcesProductionStatus.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
         _noMaintenanceProductionStatus.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
         _pauseProductionStatus.material.SetInt(STENCIL_ID_SHADER_NAME, _currentStencilIndex);
-        _stencilIndexCount.Remove(_currentStencilIndex);
+        _freeStencilIndices.Remove(_currentStencilIndex);
     }
     
     private void OnBecameInvisible()
     {
         // Only a taken ID goes back to the pool, and the field is reset so it goes back once.
         var isOutOfList = _currentStencilIndex != DEFAULT_STENCIL_ID;
-        if (isOutOfList) _stencilIndexCount.Add(_currentStencilIndex);
+        if (isOutOfList) _freeStencilIndices.Add(_currentStencilIndex);
         _currentStencilIndex = DEFAULT_STENCIL_ID;
     }
 }
