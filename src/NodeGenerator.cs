@@ -113,7 +113,7 @@ public class NodeGenerator : MonoBehaviour
                 _collider.size = _nodeSize;
                 _collider.offset = _config.Center;
                 _baseNode.SetDragMouseOffset(new Vector3(-_config.Center.x, -_config.Center.y));
-                _baseNode.SetBaseConstruction(AddConstructionClassByTypeID(_config));
+                _baseNode.SetBaseConstruction(AddConstructionByBehaviourGroup(_config));
                 _baseNode.View.Init();
                 OnStateChange?.Invoke(State);
                 break;
@@ -268,7 +268,7 @@ public class NodeGenerator : MonoBehaviour
         }
     }
 
-    private BaseConstruction AddConstructionClassByTypeID(ConstructionData config)
+    private BaseConstruction AddConstructionByBehaviourGroup(ConstructionData config)
     {
         BaseConstruction currentConstruction;
 
@@ -308,11 +308,11 @@ public class NodeGenerator : MonoBehaviour
     {
         var spawnedPin = Instantiate(_defaultPin, _defaultPin.transform.parent);
         spawnedPin.transform.localPosition = new Vector3(pos.x, pos.y, spawnedPin.transform.localPosition.z);
-        var pinView = spawnedPin.GetComponent<BasePin>();
+        var pin = spawnedPin.GetComponent<BasePin>();
         // The pin is activated before AddPin and hidden again afterwards if locked, so it is
         // registered while active.
         spawnedPin.SetActive(true);
-        _baseNode.AddPin(pinView, pinConfig);
+        _baseNode.AddPin(pin, pinConfig);
         if (!pinConfig.IsUnlocked) spawnedPin.SetActive(false);
     }
 
