@@ -49,11 +49,11 @@ public class BasePin : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointe
             _pinTitleTMP.alignment = TextAlignmentOptions.Right;
         }
 
-        var sizeDetla = _pinTitleTMP.rectTransform.sizeDelta;
+        var sizeDelta = _pinTitleTMP.rectTransform.sizeDelta;
         // The title width is one unit less than the node width. For example, a node width of 4
         // gives a title width of 3.
-        sizeDetla.x = baseNode.Construction.Config.NodeSize.x - 1;
-        _pinTitleTMP.rectTransform.sizeDelta = sizeDetla;
+        sizeDelta.x = baseNode.Construction.Config.NodeSize.x - 1;
+        _pinTitleTMP.rectTransform.sizeDelta = sizeDelta;
 
         _pinTitleLocalized.Term = pinConfig.StuffType.LocTerm();
         _pinTitleTransform.gameObject.SetActive(true);
@@ -277,10 +277,10 @@ public class BasePin : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointe
 
     private void SetPinStatus(bool hasStorageSpace)
     {
-        var col = hasStorageSpace ? ColorHelper.PositiveNodeColor : ColorHelper.NegativeNodeColor;
+        var color = hasStorageSpace ? ColorHelper.PositiveNodeColor : ColorHelper.NegativeNodeColor;
 
         _pinTitleTMP.font = hasStorageSpace ? _positiveFont : _negativeFont;
-        _pinTitleTMP.color = col;
-        _pinModel.color = col;
+        _pinTitleTMP.color = color;
+        _pinModel.color = color;
     }
 }
