@@ -202,13 +202,13 @@ public class BaseNode : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
 
         GraphManager.LockChanges(true);
 
-        var _startMovePosition = (Vector2)transform.position;
+        var startMovePosition = (Vector2)transform.position;
 
         _backToLastEmptyPositionLerp?.Stop();
         _backToLastEmptyPositionLerp = new TokyoLerp(.35f, Tokyo.Math.EaseType.OutCubic);
         _backToLastEmptyPositionLerp.OnLerpUpdate += (lrp) =>
         {
-            UpdateNodePosition(Vector2.Lerp(_startMovePosition, _startDragPosition, lrp.Progress));
+            UpdateNodePosition(Vector2.Lerp(startMovePosition, _startDragPosition, lrp.Progress));
             View.SetWorkOverlapState(IsOverlapped);
         };
         _backToLastEmptyPositionLerp.OnLerpEnd += (_) =>
