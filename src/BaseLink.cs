@@ -271,9 +271,9 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
         SetPointPosition(1 - _dragPointIdx, pin.transform.position);
         SetPointPosition(_dragPointIdx, InputManager.MouseWorldPosition);
 
-        var pinType = pin.Config.PinType == PinType.In ? PinType.Out : PinType.In;
+        var otherPinType = pin.Config.PinType == PinType.In ? PinType.Out : PinType.In;
         View.SetCornerStatus(pin.Config.PinType, pin.HasStorageSpace(pin.Config.StuffType));
-        View.SetCornerStatus(pinType, true);
+        View.SetCornerStatus(otherPinType, true);
 
         View.SetDragSpritePosition(CurrentDragPosition);
         View.SetDragSpriteActive(true, _dragPointIdx == 0);
@@ -390,7 +390,7 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
             if (targetPin == null || 
                 !IsAvailableConnectionByRules(spawnPin, targetPin) ||
                 targetPin.Config.PinType != _dragPointType || 
-                IsLinkAlmostCreated(spawnPin, targetPin) || 
+                IsLinkAlreadyCreated(spawnPin, targetPin) || 
                 IsOverlap)
             {
                 spawnPin.DisconnectLink(this);
@@ -464,7 +464,7 @@ public class BaseLink : BaseGraphEntity, IPointerDownHandler, IDragHandler, IPoi
     /// True if an existing link on either pin already has every pin within this pair. For example,
     /// a link joining exactly these two pins counts.
     /// </summary>
-    private bool IsLinkAlmostCreated(BasePin bornPin, BasePin targetPin)
+    private bool IsLinkAlreadyCreated(BasePin bornPin, BasePin targetPin)
     {
         var checkList = new List<BasePin> { bornPin, targetPin };
 
