@@ -52,9 +52,8 @@ public class GraphManager : MBSingleton<GraphManager>
     /// </summary>
     public static Vector3 SnapPosition(Vector3 target)
     {
-        Vector2 snapedPosition = new Vector2(Mathf.Round(target.x * SNAP_STEP) / SNAP_STEP,
+        return new Vector2(Mathf.Round(target.x * SNAP_STEP) / SNAP_STEP,
             Mathf.Round(target.y * SNAP_STEP) / SNAP_STEP);
-        return snapedPosition;
     }
     
     #endregion
