@@ -124,8 +124,8 @@ public class GraphManager : MBSingleton<GraphManager>
     }
 
     /// <summary>
-    /// Unsubscribes from events before the managers are disposed, then removes every service that
-    /// Init registered.
+    /// Unsubscribes from the research and quest events before those two managers are disposed,
+    /// then removes every service that Init registered.
     /// </summary>
     public void Dispose()
     {
