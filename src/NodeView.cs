@@ -262,9 +262,7 @@ public class NodeView : MonoBehaviour
 	{
 		foreach (var i in renderers)
 		{
-			var c = i.color;
-			// The renderer's own colour is read only to keep its alpha when isSaveAlpha is set.
-			c = color;
+			var c = color;
 			if(isSaveAlpha)
 				c.a = i.color.a;
 
