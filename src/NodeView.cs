@@ -275,10 +275,10 @@ public class NodeView : MonoBehaviour
 		_cursorBodyRenderer.color = !isOverlap ? _cursorBodyColor : _cursorBodyOverlapColor;
 	}
 
-	public void UpdateUnderConstructionProgressText(int prg)
+	public void UpdateUnderConstructionProgressText(int progressPercent)
 	{
 		// The space before the percent sign depends on the current language setting.
-		var str = LocalizationManager.IsNeedAddSpaceToSuffix ? $"{prg} %" : $"{prg}%" ;
+		var str = LocalizationManager.IsNeedAddSpaceToSuffix ? $"{progressPercent} %" : $"{progressPercent}%" ;
 		_underConstructionProgressText.text = str;
 	}
 
