@@ -24,7 +24,7 @@ public class NodeSaveSchema : BaseGraphSaveSchema
         public bool IsEnableRenovation;
         public bool IsEnableMining;
         /// <summary>
-        /// Plain int counter; its meaning is decided by the code that reads it.
+        /// Harvests left before the current resource tile is removed.
         /// </summary>
         public int CutProductionsLess;
 
