@@ -52,9 +52,8 @@ public class GraphManager : MBSingleton<GraphManager>
     /// </summary>
     public static Vector3 SnapPosition(Vector3 target)
     {
-        Vector2 snapedPosition = new Vector2(Mathf.Round(target.x * SNAP_STEP) / SNAP_STEP,
+        return new Vector2(Mathf.Round(target.x * SNAP_STEP) / SNAP_STEP,
             Mathf.Round(target.y * SNAP_STEP) / SNAP_STEP);
-        return snapedPosition;
     }
     
     #endregion
@@ -125,8 +124,8 @@ public class GraphManager : MBSingleton<GraphManager>
     }
 
     /// <summary>
-    /// Unsubscribes from events before the managers are disposed, then removes every service that
-    /// Init registered.
+    /// Unsubscribes from the research and quest events before those two managers are disposed,
+    /// then removes every service that Init registered.
     /// </summary>
     public void Dispose()
     {

@@ -262,9 +262,7 @@ public class NodeView : MonoBehaviour
 	{
 		foreach (var i in renderers)
 		{
-			var c = i.color;
-			// The renderer's own colour is read only to keep its alpha when isSaveAlpha is set.
-			c = color;
+			var c = color;
 			if(isSaveAlpha)
 				c.a = i.color.a;
 
@@ -277,10 +275,10 @@ public class NodeView : MonoBehaviour
 		_cursorBodyRenderer.color = !isOverlap ? _cursorBodyColor : _cursorBodyOverlapColor;
 	}
 
-	public void UpdateUnderConstructionProgressText(int prg)
+	public void UpdateUnderConstructionProgressText(int progressPercent)
 	{
 		// The space before the percent sign depends on the current language setting.
-		var str = LocalizationManager.IsNeedAddSpaceToSuffix ? $"{prg} %" : $"{prg}%" ;
+		var str = LocalizationManager.IsNeedAddSpaceToSuffix ? $"{progressPercent} %" : $"{progressPercent}%" ;
 		_underConstructionProgressText.text = str;
 	}
 
