@@ -20,7 +20,7 @@ public class InitAnalyticsManagersCommand : BaseCommand
     {
         // Managers start only when the consent prompt has already been answered and the stored
         // choice is 0, which ShowStartPlayWindowCommand writes for an accepted prompt.
-        if (EnvConfig.HasPP("CALLENEX_ANALYTICS_ENABLE") && DataManager.Settings.SharingData.Value == 0)
+        if (EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP) && DataManager.Settings.SharingData.Value == 0)
         {
             _analyticsManager.Init();
             _crashHandlerManager.Init(_backtraceConfig);

@@ -10,7 +10,7 @@ public class ShowStartPlayWindowCommand : BaseCommand
     /// </summary>
     protected override void ExecInternal()
     {
-        if (EnvConfig.HasPP("CALLENEX_ANALYTICS_ENABLE"))
+        if (EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP))
         {
             NotifyComplete();
             return;
@@ -27,7 +27,7 @@ public class ShowStartPlayWindowCommand : BaseCommand
         // Accepted stores 0, declined stores 1; either answer sets the flag so the prompt is not
         // asked again.
         DataManager.Settings.SharingData.Value = isAccepted ? 0 : 1;
-        EnvConfig.SetPPBool("CALLENEX_ANALYTICS_ENABLE", true);
+        EnvConfig.SetPPBool(EnvConfig.ENABLE_ANALYTICS_PP, true);
         InputManager.GrantUIExclusiveInput(false);
         NotifyComplete();
     }
