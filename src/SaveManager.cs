@@ -85,8 +85,7 @@ public static class SaveManager
                 return;
             }
             string from = Path.Combine(Application.persistentDataPath, QUICKSAVE_NAME);
-            string backupDirPath = BACKUP_DIR_PATH;
-            var backupDir = Path.Combine(Application.persistentDataPath, backupDirPath);
+            var backupDir = Path.Combine(Application.persistentDataPath, BACKUP_DIR_PATH);
             // The timestamp resolves to seconds. A second backup within the same second makes
             // File.Copy throw, since it does not overwrite, and the error is only logged.
             string to = Path.Combine(backupDir, $"{QUICKSAVE_NAME}_{DateTime.Now:yyyyMMddHHmmss}.bak");
