@@ -129,28 +129,28 @@ public static class SaveManager
 
         levelSaveObject.System.Version = Application.version;
 
-        foreach (var (tier, resourceDict) in DataManager.GraphData.GlobalStuffStorage)
+        foreach (var (locationID, resourceDict) in DataManager.GraphData.GlobalStuffStorage)
         foreach (var (stuffType, stuffAmount) in resourceDict)
         {
-            // Zero amounts are not stored. If a stuff ID repeats within a tier, the last amount
+            // Zero amounts are not stored. If a stuff ID repeats within a location, the last amount
             // wins.
             if (stuffAmount == 0)
                 continue;
 
-            if (levelSaveObject.GlobalStuffStorage.ContainsKey(tier))
+            if (levelSaveObject.GlobalStuffStorage.ContainsKey(locationID))
             {
-                if (levelSaveObject.GlobalStuffStorage[tier].ContainsKey(stuffType.ID))
+                if (levelSaveObject.GlobalStuffStorage[locationID].ContainsKey(stuffType.ID))
                 {
-                    levelSaveObject.GlobalStuffStorage[tier][stuffType.ID] = stuffAmount;
+                    levelSaveObject.GlobalStuffStorage[locationID][stuffType.ID] = stuffAmount;
                 }
                 else
                 {
-                    levelSaveObject.GlobalStuffStorage[tier].Add(stuffType.ID, stuffAmount);
+                    levelSaveObject.GlobalStuffStorage[locationID].Add(stuffType.ID, stuffAmount);
                 }
             }
             else
             {
-                levelSaveObject.GlobalStuffStorage.Add(tier, new Dictionary<string, int>
+                levelSaveObject.GlobalStuffStorage.Add(locationID, new Dictionary<string, int>
                 {
                     {stuffType.ID, stuffAmount}
                 });
