@@ -61,13 +61,13 @@ public class SettingsManager : MonoBehaviour, IMPTService
 
         if (setting == _language)
         {
-            var localizationManager           = I2.Loc.LocalizationManager.GetAllLanguages();
-            var validLanguage = setting.Value;
+            var languages = I2.Loc.LocalizationManager.GetAllLanguages();
+            var storedLanguage = setting.Value;
             // An index past the end of the language list falls back to the first language. For
             // example, a stored value of 5 with 3 languages selects index 0.
-            var realLanguage  = localizationManager.Count <= validLanguage ? 0 : validLanguage;
+            var realLanguage  = languages.Count <= storedLanguage ? 0 : storedLanguage;
 
-            I2.Loc.LocalizationManager.CurrentLanguage = localizationManager[realLanguage];
+            I2.Loc.LocalizationManager.CurrentLanguage = languages[realLanguage];
         }
 
         // 0 is exclusive fullscreen, 1 is borderless fullscreen window and 2 is windowed. Any
