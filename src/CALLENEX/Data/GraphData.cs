@@ -348,17 +348,16 @@ namespace CALLENEX.Data
         /// <summary>
         /// Adds the change to the current period. Once GLOBAL_STAT_UPDATE_RATE seconds have passed,
         /// it rolls every key's period. So periods only close when some stuff changes, and a closed
-        /// period can be longer than the rate. The newValue parameter is a signed change, not an
-        /// absolute value.
+        /// period can be longer than the rate. The change is signed, not an absolute value.
         /// </summary>
-        private void UpdateGlobalStuffStat(string location, StuffType stuff, int newValue)
+        private void UpdateGlobalStuffStat(string location, StuffType stuff, int change)
         {
             var key = new GlobalStuffStatKey(location, stuff);
             if (!GlobalStuffStat.ContainsKey(key))
             {
                 GlobalStuffStat.Add(new GlobalStuffStatKey(location, stuff), new GlobalStuffStatValue());
             }
-            GlobalStuffStat[key].CurrValue += newValue;
+            GlobalStuffStat[key].CurrValue += change;
             if (Time.time - _lastStatUpdateTime < GLOBAL_STAT_UPDATE_RATE) return;
             
             _lastStatUpdateTime = Time.time;
