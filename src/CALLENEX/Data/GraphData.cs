@@ -244,10 +244,10 @@ namespace CALLENEX.Data
         {
             UpdateGlobalStuffStat(location.ID, stuffType, count);
             
-            var cnt = CountEmptySpace(location, stuffType);
-            if (cnt < count)
+            var emptySpace = CountEmptySpace(location, stuffType);
+            if (emptySpace < count)
             {
-                count = cnt;
+                count = emptySpace;
             }
             GlobalStuffStorage[location.ID][stuffType] += count;
         }
@@ -341,8 +341,8 @@ namespace CALLENEX.Data
         public int GetGlobalStuffStatDelta(string location, StuffType stuff)
         {
             var key = new GlobalStuffStatKey(location, stuff);
-            if (!GlobalStuffStat.TryGetValue(key, out var delta)) return 0;
-            return delta.Delta;
+            if (!GlobalStuffStat.TryGetValue(key, out var stat)) return 0;
+            return stat.Delta;
         }
 
         /// <summary>
