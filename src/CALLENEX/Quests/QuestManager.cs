@@ -201,7 +201,7 @@ namespace CALLENEX.Quests
         /// </summary>
         private void InternalSendEvent(QuestEvent questEvent)
         {
-            bool isOk = false;
+            bool isCollected = false;
             
             foreach (var arc in DataManager.DataStorage.QuestArcs)
             {
@@ -213,14 +213,14 @@ namespace CALLENEX.Quests
                         continue;
 
                     _collectedQuestEvents.Add(questEvent);
-                    isOk = true;
+                    isCollected = true;
                     // The break leaves only the current arc, so the same event may be added once
                     // per arc that needs it.
                     break;
                 }
             }
 
-            if (!isOk)
+            if (!isCollected)
                 return;
             
             HandleActiveQuests();
@@ -287,13 +287,13 @@ namespace CALLENEX.Quests
         /// An objective's event (first) matches a sent event (second) listing every non-blank ID it lists;
         /// blank IDs act as wildcards, and the location condition always holds as written.
         /// </summary>
-        private bool CompareQuestEvents(QuestEvent qe1, QuestEvent qe2)
+        private bool CompareQuestEvents(QuestEvent targetEvent, QuestEvent sentEvent)
         {
-            if (qe1.EventType == qe2.EventType)
+            if (targetEvent.EventType == sentEvent.EventType)
             {
-                if (qe1.EventID.Where(i => !string.IsNullOrWhiteSpace(i)).Except(qe2.EventID).ToList().Count == 0)
+                if (targetEvent.EventID.Where(i => !string.IsNullOrWhiteSpace(i)).Except(sentEvent.EventID).ToList().Count == 0)
                 {
-                    if (qe1.Location == qe2.Location || (qe1.Location == null && qe2.Location == null) || (qe1.Location != null && qe2.Location == null) || (qe1.Location == null && qe2.Location != null))
+                    if (targetEvent.Location == sentEvent.Location || (targetEvent.Location == null && sentEvent.Location == null) || (targetEvent.Location != null && sentEvent.Location == null) || (targetEvent.Location == null && sentEvent.Location != null))
                     {
                         return true;
                     }
@@ -352,14 +352,14 @@ namespace CALLENEX.Quests
                 _collectedQuestEvents.Add(new QuestEvent(savedEvent.EventType, savedEvent.EventID, locationData));
             }
 
-            List<QuestEvent> fixedCollectedEvents = new List<QuestEvent>();
+            List<QuestEvent> remainingObjectiveEvents = new List<QuestEvent>();
             
             var questArcs = DataManager.DataStorage.QuestArcs;
             foreach (var questsArc in questArcs)
             {
-                // Despite the name, true means the save has no active quest in this arc; quests
-                // before the saved active one are then treated as done.
-                bool arcHasActiveQuests = !saveSchema.ActiveQuests.Any(i => i.ArcID == questsArc.ID);
+                // True from the start when the save has no active quest in this arc, otherwise
+                // once the loop reaches the saved active one; quests before it are treated as done.
+                bool activeQuestReached = !saveSchema.ActiveQuests.Any(i => i.ArcID == questsArc.ID);
                 
                 foreach (var quest in questsArc.QuestsList)
                 {
@@ -383,10 +383,10 @@ namespace CALLENEX.Quests
 
                     if (questSchema != null)
                     {
-                        arcHasActiveQuests = true;
+                        activeQuestReached = true;
                     }
 
-                    if (questSchema == null && !arcHasActiveQuests)
+                    if (questSchema == null && !activeQuestReached)
                     {
                         CompleteAllObjectives(quest); 
                         continue;
@@ -401,17 +401,17 @@ namespace CALLENEX.Quests
                         // An objective that the save has no entry for (added to the asset since) starts at 0.
                         int actualValue = questSchema == null ? 0 : questSchema.Objectives.Find(x => x.ID == i)?.Amount ?? 0;
                         quest.Objectives[i].Amount = actualValue;
-                        fixedCollectedEvents.Add(quest.Objectives[i].TargetEvent);
+                        remainingObjectiveEvents.Add(quest.Objectives[i].TargetEvent);
                     }
                 }
             }
 
-            foreach (var collectedEvents in _collectedQuestEvents.ToList())
+            foreach (var collectedEvent in _collectedQuestEvents.ToList())
             {
-                if (fixedCollectedEvents.Any(i => CompareQuestEvents(i, collectedEvents)))
+                if (remainingObjectiveEvents.Any(i => CompareQuestEvents(i, collectedEvent)))
                     continue;
                 
-                _collectedQuestEvents.Remove(collectedEvents);
+                _collectedQuestEvents.Remove(collectedEvent);
             }
         }
 
