@@ -37,12 +37,12 @@ public class EndGameCommand : BaseCommand
 
         foreach (var step in _steps)
         {
-            queueCommand.Add(AddStep(step));
+            queueCommand.Add(CreateStep(step));
         }
 
         // The null step fades back to the location that was current when the command was built and
         // shows no message.
-        queueCommand.Add(AddStep());
+        queueCommand.Add(CreateStep());
 
         queueCommand.AddCompleteHandler(_ =>
         {
@@ -59,7 +59,7 @@ public class EndGameCommand : BaseCommand
     /// Each step fades to black over 0.5 s, switches location, shows its message, then fades in;
     /// with a step the camera pan runs alongside the fade-in.
     /// </summary>
-    private QueueCommand AddStep(EndGameMessageStepData step = null)
+    private QueueCommand CreateStep(EndGameMessageStepData step = null)
     {
         var parallelCommand = new ParallelCommand();
         var queueCommand = new QueueCommand();
