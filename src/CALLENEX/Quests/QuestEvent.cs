@@ -19,10 +19,10 @@ namespace CALLENEX.Quests
         public List<string> EventID = new List<string>();
         public LocationData Location;
     
-        public QuestEvent(QuestEventType questEventType, List<string> events, LocationData location = null)
+        public QuestEvent(QuestEventType questEventType, List<string> eventIDs, LocationData location = null)
         {
             EventType = questEventType;
-            EventID = events;
+            EventID = eventIDs;
             Location = location;
         }
     
