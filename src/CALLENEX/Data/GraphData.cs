@@ -244,10 +244,10 @@ namespace CALLENEX.Data
         {
             UpdateGlobalStuffStat(location.ID, stuffType, count);
             
-            var cnt = CountEmptySpace(location, stuffType);
-            if (cnt < count)
+            var emptySpace = CountEmptySpace(location, stuffType);
+            if (emptySpace < count)
             {
-                count = cnt;
+                count = emptySpace;
             }
             GlobalStuffStorage[location.ID][stuffType] += count;
         }
@@ -341,24 +341,23 @@ namespace CALLENEX.Data
         public int GetGlobalStuffStatDelta(string location, StuffType stuff)
         {
             var key = new GlobalStuffStatKey(location, stuff);
-            if (!GlobalStuffStat.TryGetValue(key, out var delta)) return 0;
-            return delta.Delta;
+            if (!GlobalStuffStat.TryGetValue(key, out var stat)) return 0;
+            return stat.Delta;
         }
 
         /// <summary>
         /// Adds the change to the current period. Once GLOBAL_STAT_UPDATE_RATE seconds have passed,
         /// it rolls every key's period. So periods only close when some stuff changes, and a closed
-        /// period can be longer than the rate. The newValue parameter is a signed change, not an
-        /// absolute value.
+        /// period can be longer than the rate. The change is signed, not an absolute value.
         /// </summary>
-        private void UpdateGlobalStuffStat(string location, StuffType stuff, int newValue)
+        private void UpdateGlobalStuffStat(string location, StuffType stuff, int change)
         {
             var key = new GlobalStuffStatKey(location, stuff);
             if (!GlobalStuffStat.ContainsKey(key))
             {
                 GlobalStuffStat.Add(new GlobalStuffStatKey(location, stuff), new GlobalStuffStatValue());
             }
-            GlobalStuffStat[key].CurrValue += newValue;
+            GlobalStuffStat[key].CurrValue += change;
             if (Time.time - _lastStatUpdateTime < GLOBAL_STAT_UPDATE_RATE) return;
             
             _lastStatUpdateTime = Time.time;
