@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -23,7 +22,7 @@ namespace CALLENEX.SoundText
             QueueCommand firstPhase = new QueueCommand();
             // Uses a wider random start window of 0–2.5 s than Oink or Knock.
             firstPhase.Add(new DelayCommand(UnityEngine.Random.Range(0f, 2.5f), true));
-            firstPhase.Add(new CallbackCommand((Action)PlaySFX));
+            firstPhase.Add(new CallbackCommand(PlaySFX));
             ParallelCommand scale1 = new ParallelCommand();
             // Grows from 1.2 to 2 over the full lifetime while fading 7.5% in and 92.5% out.
             scale1.Add(new TransformScaleCommand(Label.transform, Vector3.one * 2, Lifetime, easeType: Tokyo.Math.EaseType.InOutCubic));

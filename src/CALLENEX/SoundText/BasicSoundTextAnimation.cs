@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -23,7 +22,7 @@ namespace CALLENEX.SoundText
             // The default sequence has no movement, only a 0–1 s start delay and an even fade in
             // and out.
             firstPhase.Add(new DelayCommand(UnityEngine.Random.Range(0f, 1f), true));
-            firstPhase.Add(new CallbackCommand((Action)PlaySFX));
+            firstPhase.Add(new CallbackCommand(PlaySFX));
             firstPhase.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.5f, easeType: Tokyo.Math.EaseType.linear));
             firstPhase.Add(new UITextMeshProFadeCommand(Label, 0f, Lifetime * 0.5f, easeType: Tokyo.Math.EaseType.linear));
 

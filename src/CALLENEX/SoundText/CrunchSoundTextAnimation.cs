@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -22,7 +21,7 @@ namespace CALLENEX.SoundText
             QueueCommand sequence = new QueueCommand();
             // SFX plays after a fixed 0.2 s delay, so this word never gets a random start.
             sequence.Add(new DelayCommand(0.2f, true));
-            sequence.Add(new CallbackCommand((Action)PlaySFX));
+            sequence.Add(new CallbackCommand(PlaySFX));
             ParallelCommand parallel1 = new ParallelCommand();
             // Fades in and out in two equal halves of Lifetime. At the default 1.5 s each half is
             // 0.75 s.

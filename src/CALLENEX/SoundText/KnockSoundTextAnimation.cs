@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -23,7 +22,7 @@ namespace CALLENEX.SoundText
             QueueCommand firstPhase = new QueueCommand();
             // Same timing as Oink, differing only in the sound effect played.
             firstPhase.Add(new DelayCommand(UnityEngine.Random.Range(0f, 1.5f), true));
-            firstPhase.Add(new CallbackCommand((Action)PlaySFX));
+            firstPhase.Add(new CallbackCommand(PlaySFX));
             ParallelCommand scale1 = new ParallelCommand();
             scale1.Add(new TransformScaleCommand(Label.transform, Vector3.one * 2, Lifetime, easeType: Tokyo.Math.EaseType.InOutCubic));
             QueueCommand opacity = new QueueCommand();

@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -22,7 +21,7 @@ namespace CALLENEX.SoundText
             QueueCommand firstPhase = new QueueCommand();
             // This word waits 1–3 s, longer than the other words, before the sound and fade start.
             firstPhase.Add(new DelayCommand(UnityEngine.Random.Range(1f, 3f), true));
-            firstPhase.Add(new CallbackCommand((Action)PlaySFX));
+            firstPhase.Add(new CallbackCommand(PlaySFX));
             // Total time is the random delay plus Lifetime.
             firstPhase.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.5f, easeType: Tokyo.Math.EaseType.linear));
             firstPhase.Add(new UITextMeshProFadeCommand(Label, 0f, Lifetime * 0.5f, easeType: Tokyo.Math.EaseType.linear));

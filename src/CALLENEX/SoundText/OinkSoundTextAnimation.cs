@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -25,7 +24,7 @@ namespace CALLENEX.SoundText
             QueueCommand firstPhase = new QueueCommand();
             // A random start of 0–1.5 s keeps words from several buildings out of step.
             firstPhase.Add(new DelayCommand(UnityEngine.Random.Range(0f, 1.5f), true));
-            firstPhase.Add(new CallbackCommand((Action)PlaySFX));
+            firstPhase.Add(new CallbackCommand(PlaySFX));
             ParallelCommand scale1 = new ParallelCommand();
             // Grows from 1.2 to 2 over the full lifetime while the fade runs alongside.
             scale1.Add(new TransformScaleCommand(Label.transform, Vector3.one * 2, Lifetime, easeType: Tokyo.Math.EaseType.InOutCubic));

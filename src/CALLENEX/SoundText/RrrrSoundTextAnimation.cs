@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -26,7 +25,7 @@ namespace CALLENEX.SoundText
             // exactly Lifetime after the delay.
             QueueCommand wobleAnimation = new QueueCommand();
             wobleAnimation.Add(new DelayCommand(UnityEngine.Random.Range(0f, 1.5f), true));
-            wobleAnimation.Add(new CallbackCommand((Action)PlaySFX));
+            wobleAnimation.Add(new CallbackCommand(PlaySFX));
 
             // Wooble animation
             ParallelCommand wobleAnimation1 = new ParallelCommand();

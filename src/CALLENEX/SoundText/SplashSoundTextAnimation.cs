@@ -1,4 +1,3 @@
-using System;
 using Tokyo;
 using Tokyo.Command;
 using UnityEngine;
@@ -24,7 +23,7 @@ namespace CALLENEX.SoundText
 
             QueueCommand firstPhase = new QueueCommand();
             firstPhase.Add(new DelayCommand(UnityEngine.Random.Range(0f, 1.5f), true));
-            firstPhase.Add(new CallbackCommand((Action)PlaySFX));
+            firstPhase.Add(new CallbackCommand(PlaySFX));
             ParallelCommand scale1 = new ParallelCommand();
             scale1.Add(new UITextMeshProFadeCommand(Label, 1f, Lifetime * 0.1f, easeType: Tokyo.Math.EaseType.InOutExpo));
             scale1.Add(new TransformScaleCommand(Label.transform, Vector3.one, Lifetime * 0.1f, easeType: Tokyo.Math.EaseType.InOutCubic));
