@@ -89,8 +89,7 @@ namespace CALLENEX.SoundText
 
         private SoundTextItem CreatePooledItem()
         {
-            SoundTextItem item = Instantiate(_soundTextProto, transform);
-            return item;
+            return Instantiate(_soundTextProto, transform);
         }
 
         private void OnTakeFromPool(SoundTextItem item)
