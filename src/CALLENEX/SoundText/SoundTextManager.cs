@@ -129,10 +129,10 @@ namespace CALLENEX.SoundText
             Vector2 basePos = Vector2.zero;
             // Picks one of four sides. Each side adds an extra 0.5 outward push, so the text sits
             // clear of the node's edge.
-            int next = UnityEngine.Random.Range(0, 4);
+            int side = UnityEngine.Random.Range(0, 4);
             Rect r = baseConstruction.BaseNode.NodeRect;
 
-            switch (next)
+            switch (side)
             {
                 case 0: //TOP
                     basePos.x = UnityEngine.Random.Range(r.xMin - 1, r.xMax + 1f);
