@@ -17,14 +17,14 @@ namespace CALLENEX.SoundText
         [SerializeField] private TextMeshPro _text = default;
         [SerializeField] private Localize _localize = default;
 
-        private BaseSoundTextAnimation _animationCommand = default;
+        private BaseSoundTextAnimation _animation = default;
         private QueueCommand _sequence = default;
 
         public BaseConstruction Construction { get; private set; }
 
         public void Init(BaseSoundTextAnimation baseSoundTextAnimation, BaseConstruction baseConstruction)
         {
-            _animationCommand = baseSoundTextAnimation;
+            _animation = baseSoundTextAnimation;
             Construction = baseConstruction;
 
             _text.color = baseConstruction.Config.BodyColor;
@@ -36,7 +36,7 @@ namespace CALLENEX.SoundText
             _localize.Term = baseSoundTextAnimation.LocTerm();
 
             baseSoundTextAnimation.Init(baseConstruction, _text);
-            name = _animationCommand.Label.text;
+            name = _animation.Label.text;
 
 
             // Any running sequence is terminated before the new one starts, since a pooled item
