@@ -4,8 +4,9 @@ using CALLENEX.Data;
 namespace CALLENEX.Services
 {
     /// <summary>
-    /// Unlocks directly when the store service is ready. Otherwise it caches IDs in a
-    /// semicolon-separated preference string that UnlockCachedAchievements replays.
+    /// Unlocks directly when the store service is ready and DataStorage has no AvailableContent.
+    /// Otherwise it caches IDs in a semicolon-separated preference string that
+    /// UnlockCachedAchievements replays.
     /// </summary>
     public class AchievementsManager : IMPTService
     {
