@@ -54,9 +54,9 @@ namespace CALLENEX.SoundText
 
         protected void AddRandomSwingRotation()
         {
-            Vector3 temp = Quaternion.identity.eulerAngles;
+            Vector3 identityAngles = Quaternion.identity.eulerAngles;
             // The tilt is a fresh ±10° around Z, not added to any earlier rotation.
-            Label.transform.parent.localRotation = Quaternion.Euler(new Vector3(temp.x, temp.y, temp.z + UnityEngine.Random.Range(-10f, 10f)));
+            Label.transform.parent.localRotation = Quaternion.Euler(new Vector3(identityAngles.x, identityAngles.y, identityAngles.z + UnityEngine.Random.Range(-10f, 10f)));
         }
     }
 }
