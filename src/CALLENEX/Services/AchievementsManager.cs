@@ -39,7 +39,7 @@ namespace CALLENEX.Services
             }
 
             //In case DataStorage was not yet loaded, cache the achievements
-            var cachedAchievements = EnvConfig.GetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE");
+            var cachedAchievements = EnvConfig.GetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE);
             // IDs already in the cache are not appended again.
             if (Array.IndexOf(cachedAchievements.Split(";"), achievementsData.ID) >= 0)
             {
@@ -51,7 +51,7 @@ namespace CALLENEX.Services
                 ? achievementsData.ID 
                 : cachedAchievements + ";" + achievementsData.ID;
             
-            EnvConfig.SetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE", value);
+            EnvConfig.SetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE, value);
         }
 
         public void UnlockCachedAchievements()
@@ -62,7 +62,7 @@ namespace CALLENEX.Services
             if (_dataStorage.AvailableContent != null)
                 return;
 
-            var cachedAchievements = EnvConfig.GetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE");
+            var cachedAchievements = EnvConfig.GetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE);
             if (cachedAchievements == String.Empty)
                 return;
 
@@ -70,7 +70,7 @@ namespace CALLENEX.Services
             _achievementsService.UnlockCachedAchievements(ids);
 
             // The cache is cleared only after the IDs have been handed to the service.
-            EnvConfig.SetPPString("CALLENEX_ACHIEVEMENTS_UNLOCKED_CACHE", string.Empty);
+            EnvConfig.SetPPString(EnvConfig.ACHIEVEMENTS_UNLOCKED_CACHE, string.Empty);
         }
     }
 }

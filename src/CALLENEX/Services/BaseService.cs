@@ -8,6 +8,6 @@ namespace CALLENEX.Services
         /// Evaluated on every read. It needs the key to be present and SharingData to equal 0.
         /// </summary>
         protected bool IsAnalyticsEnabledByUser =>
-            EnvConfig.HasPP("CALLENEX_ANALYTICS_ENABLE") && DataManager.Settings.SharingData.Value == 0;
+            EnvConfig.HasPP(EnvConfig.ENABLE_ANALYTICS_PP) && DataManager.Settings.SharingData.Value == 0;
     }
 }
