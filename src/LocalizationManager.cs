@@ -113,17 +113,17 @@ public class LocalizationManager : MonoBehaviour, IMPTService, ILocalizationPara
             return;
         }
 
-        var baseCatogory = termConfig.First();
+        var baseCategory = termConfig.First();
         // The "_desc" exclusion applies only to Research, because && binds tighter than ||. Terms
         // in these categories are coloured as a whole.
-        if (baseCatogory == "Construction" ||
-            baseCatogory == "Stuff" ||
-            baseCatogory == "ResourceZones" ||
-            baseCatogory == "Locations" ||
-            baseCatogory == "Research" && !term.Contains("_desc"))
+        if (baseCategory == "Construction" ||
+            baseCategory == "Stuff" ||
+            baseCategory == "ResourceZones" ||
+            baseCategory == "Locations" ||
+            baseCategory == "Research" && !term.Contains("_desc"))
         {
             translation =
-                $"{GetStartReplaceInjectString(baseCatogory)}{translation}</color>";
+                $"{GetStartReplaceInjectString(baseCategory)}{translation}</color>";
         }
         else
         {

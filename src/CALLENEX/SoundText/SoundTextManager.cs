@@ -80,10 +80,10 @@ namespace CALLENEX.SoundText
             SoundTextItem item = PlayInternal(construction);
             if (item == null) return;
 
-            BaseResourceZonesConstruction resourceContruction = construction as BaseResourceZonesConstruction;
+            BaseResourceZonesConstruction resourceConstruction = construction as BaseResourceZonesConstruction;
             // Resource-zone buildings with a current tile show the text on that tile. Every other
             // building uses a random spot around its rect.
-            Vector3 pos = resourceContruction != null && resourceContruction.CurrentResourceTile != null ? resourceContruction.WorldTargetTilePos : GetSpawnPosition(construction);
+            Vector3 pos = resourceConstruction != null && resourceConstruction.CurrentResourceTile != null ? resourceConstruction.WorldTargetTilePos : GetSpawnPosition(construction);
             item.transform.position = pos;
         }
 
