@@ -38,8 +38,8 @@ public class BaseConstruction : MonoBehaviour
     private QuestManager _questManager;
     private PlayerStatisticManager _playerStatisticManager;
 
-    public System.Action<ProductionStatusType> OnProductionStatusChange;
-    public System.Action<ProductionRecipe, float> OnProductionProgressChange;
+    public Action<ProductionStatusType> OnProductionStatusChange;
+    public Action<ProductionRecipe, float> OnProductionProgressChange;
 
     public List<UIConstructionInspectorButtonHandler> InspectorButtonHandlers = new List<UIConstructionInspectorButtonHandler>();
 
