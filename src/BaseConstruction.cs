@@ -761,8 +761,7 @@ public class BaseConstruction : MonoBehaviour
             constructionSchema.IsPaused = true;
         }
 
-        constructionSchema = AppendToSaveSchema(constructionSchema);
-        return constructionSchema;
+        return AppendToSaveSchema(constructionSchema);
     }
     
     protected virtual NodeSaveSchema.ConstructionSchema AppendToSaveSchema(NodeSaveSchema.ConstructionSchema schema)
