@@ -85,7 +85,7 @@ public class StorageConstruction : BaseRadiusedConstruction
             DataManager.GraphData.DescStuff(Location, stuff);
             OnOutcomeStorageChange(stuff);
 
-            System.Random random = new System.Random();
+            Random random = new Random();
             availableStorageOutTransferLinks[random.Next(availableStorageOutTransferLinks.Count)].TransferStuff();
         }
     }
