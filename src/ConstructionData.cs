@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using CALLENEX.Quests;
 using CALLENEX.Research;
 using CALLENEX.SoundText;
@@ -41,16 +42,16 @@ public class ConstructionData : BaseDataSO
     //
     // Settings
     //
-    public System.Collections.Generic.List<CostElement> CostList = new System.Collections.Generic.List<CostElement>();
+    public List<CostElement> CostList = new List<CostElement>();
 
-    public System.Collections.Generic.List<PinConfig> PinsIn = new System.Collections.Generic.List<PinConfig>();
+    public List<PinConfig> PinsIn = new List<PinConfig>();
 
-    public System.Collections.Generic.List<PinConfig> PinsOut = new System.Collections.Generic.List<PinConfig>();
-    public System.Collections.Generic.List<ProductionRecipe> Recipes = new System.Collections.Generic.List<ProductionRecipe>();
+    public List<PinConfig> PinsOut = new List<PinConfig>();
+    public List<ProductionRecipe> Recipes = new List<ProductionRecipe>();
 
-    public System.Collections.Generic.List<CostElement> MaintenanceCost = new System.Collections.Generic.List<CostElement>();
+    public List<CostElement> MaintenanceCost = new List<CostElement>();
 
-    public System.Collections.Generic.List<ResearchConfigSO> ResearchesProductionSpeedUp = new System.Collections.Generic.List<ResearchConfigSO>();
+    public List<ResearchConfigSO> ResearchesProductionSpeedUp = new List<ResearchConfigSO>();
 
     /// <summary>
     /// Looked up on every access through DataManager, so it needs DataStorage loaded and is null if
