@@ -30,12 +30,12 @@ public class BaseRadiusedConstruction : BaseConstruction
         ShowRadius(true);
     }
 
-    public void ShowRadius(Boolean isShow)
+    public void ShowRadius(bool isShow)
     {
         BaseNode.RadiusShape.gameObject.SetActive(isShow);
     }
 
-    public void HighlightRadius(Boolean isHighlight)
+    public void HighlightRadius(bool isHighlight)
     {
         BaseNode.RadiusShape.Highlight(isHighlight);
     }
