@@ -129,14 +129,14 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
 
         finalRenovationRecipes.Add(renovationRecipe);
 
-        List<ProductionRecipe> trespassingRecipes = productionRecipes.FindAll(i => !i.IsRenovation);
+        List<ProductionRecipe> miningRecipes = productionRecipes.FindAll(i => !i.IsRenovation);
 
-        if (trespassingRecipes.Count == 0) return productionRecipes[UnityEngine.Random.Range(0, productionRecipes.Count)];
+        if (miningRecipes.Count == 0) return productionRecipes[UnityEngine.Random.Range(0, productionRecipes.Count)];
 
         int addAmount = SourceResourceZone.Config.RenovationAmount;
         if (addAmount > 1) addAmount--;
         
-        for (int i = 0; i < addAmount; i++) finalRenovationRecipes.AddRange(trespassingRecipes);
+        for (int i = 0; i < addAmount; i++) finalRenovationRecipes.AddRange(miningRecipes);
 
         return finalRenovationRecipes[UnityEngine.Random.Range(0, finalRenovationRecipes.Count)];
     }
