@@ -76,14 +76,14 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
     /// Enabling a mode starts idle production; disabling it restarts production only if the running
     /// recipe belongs to that mode, so the next recipe is rolled without it.
     /// </summary>
-    private void HandleProductionOnModeChange(bool modeStatus, bool isCorrectActiveRecipes)
+    private void HandleProductionOnModeChange(bool modeStatus, bool isRenovationMode)
     {
         if (modeStatus && !IsProductionActive)
         {
             StartProduction();
         }
         else if (!modeStatus && IsProductionActive &&
-                 _currentProductionRecipe.IsRenovation == isCorrectActiveRecipes)
+                 _currentProductionRecipe.IsRenovation == isRenovationMode)
         {
             AbortProduction();
             StartProduction();
