@@ -172,9 +172,9 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
 
     protected virtual void SetCurrentResourceTile()
     {
-        IEnumerable<ResourceZoneRadiusTile> tilesWithResourcesCount = FindAllTiles(i => i.HasTile);
+        IEnumerable<ResourceZoneRadiusTile> tilesWithResources = FindAllTiles(i => i.HasTile);
 
-        int countTilesWithResources = tilesWithResourcesCount.Count();
+        int countTilesWithResources = tilesWithResources.Count();
 
         if (countTilesWithResources == 0)
         {
@@ -183,7 +183,7 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
         else
         {
             // Picks a random harvestable cell, or null when none is left.
-            CurrentResourceTile = tilesWithResourcesCount.ElementAt(UnityEngine.Random.Range(0, countTilesWithResources));
+            CurrentResourceTile = tilesWithResources.ElementAt(UnityEngine.Random.Range(0, countTilesWithResources));
         }
     }
 
