@@ -106,12 +106,12 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
                                      _resourceZoneManager.CELL_SIZE + posOffset - squareOffset;
                 Bounds cellBounds = new Bounds(cellCenter, _resourceZoneManager.CELL_SIZE);
                 
-                Vector3Int cellCenterPosToWorld = SourceResourceZone.Tilemap.WorldToCell(cellCenter);
+                Vector3Int cellPosition = SourceResourceZone.Tilemap.WorldToCell(cellCenter);
                 
                 Vector3 closestPointToRadiusCenter = cellBounds.ClosestPoint(centerOfRadiusWorldPositionToCell);
                 
                 ResourceZoneRadiusTile currentIterObj = _inRadiusTiles[tileIndex];
-                currentIterObj.Position = cellCenterPosToWorld;
+                currentIterObj.Position = cellPosition;
                 currentIterObj.IsUnreachable = false;
                 
                 if (SourceResourceZone.Config.IsRenovated)
@@ -132,7 +132,7 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
                 }
 
                 if (!currentIterObj.IsUnreachable && !_resourceZoneManager.IsCellIsEmpty(SourceResourceZone,
-                        _inRadiusResourceZonesColliders, cellCenterPosToWorld))
+                        _inRadiusResourceZonesColliders, cellPosition))
                 {
                     currentIterObj.IsUnreachable = true;
                 }
@@ -143,7 +143,7 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
                 }
 
                 // HasTile is set even for unreachable cells; lookups filter those out separately.
-                currentIterObj.HasTile = SourceResourceZone.Tilemap.HasTile(cellCenterPosToWorld);
+                currentIterObj.HasTile = SourceResourceZone.Tilemap.HasTile(cellPosition);
                 tileIndex++;
             }
         }
