@@ -110,40 +110,40 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
                 
                 Vector3 closestPointToRadiusCenter = cellBounds.ClosestPoint(centerOfRadiusWorldPositionToCell);
                 
-                ResourceZoneRadiusTile currentIterObj = _inRadiusTiles[tileIndex];
-                currentIterObj.Position = cellPosition;
-                currentIterObj.IsUnreachable = false;
+                ResourceZoneRadiusTile radiusTile = _inRadiusTiles[tileIndex];
+                radiusTile.Position = cellPosition;
+                radiusTile.IsUnreachable = false;
                 
                 if (SourceResourceZone.Config.IsRenovated)
                 {
                     // Noise is sampled only for renovated zones and gives the planting order once
                     // tiles are sorted.
-                    currentIterObj.NoiseFactor =
+                    radiusTile.NoiseFactor =
                         Mathf.PerlinNoise(cellCenter.x / tilemapSize.x, cellCenter.y / tilemapSize.y);
                 }
                 
 
                 // Cells whose nearest point lies farther than half a cell inside the influence
                 // radius are out of reach.
-                if (!currentIterObj.IsUnreachable && Vector3.Distance(worldRadiusCenter, closestPointToRadiusCenter) >
+                if (!radiusTile.IsUnreachable && Vector3.Distance(worldRadiusCenter, closestPointToRadiusCenter) >
                     Config.InfluenceRadius - 0.5f)
                 {
-                    currentIterObj.IsUnreachable = true;
+                    radiusTile.IsUnreachable = true;
                 }
 
-                if (!currentIterObj.IsUnreachable && !_resourceZoneManager.IsCellIsEmpty(SourceResourceZone,
+                if (!radiusTile.IsUnreachable && !_resourceZoneManager.IsCellIsEmpty(SourceResourceZone,
                         _inRadiusResourceZonesColliders, cellPosition))
                 {
-                    currentIterObj.IsUnreachable = true;
+                    radiusTile.IsUnreachable = true;
                 }
 
-                if (!currentIterObj.IsUnreachable && IsNodeInRadiusOverlapTile(cellBounds))
+                if (!radiusTile.IsUnreachable && IsNodeInRadiusOverlapTile(cellBounds))
                 {
-                    currentIterObj.IsUnreachable = true;
+                    radiusTile.IsUnreachable = true;
                 }
 
                 // HasTile is set even for unreachable cells; lookups filter those out separately.
-                currentIterObj.HasTile = SourceResourceZone.Tilemap.HasTile(cellPosition);
+                radiusTile.HasTile = SourceResourceZone.Tilemap.HasTile(cellPosition);
                 tileIndex++;
             }
         }
