@@ -110,7 +110,7 @@ public class BaseResourceZone : BaseGraphEntity
             return;
         }
         
-        Vector3Int originalPos = pos;
+        Vector3Int cellPos = pos;
         
         for (int i = -selectorScale; i <= selectorScale; i++)
         {
@@ -118,23 +118,23 @@ public class BaseResourceZone : BaseGraphEntity
             {
                 // The offset is applied to a copy that is reset to pos at the end of each pass, so
                 // offsets never accumulate.
-                originalPos.x += i;
-                originalPos.y += j;
+                cellPos.x += i;
+                cellPos.y += j;
 
-                tilesPosToUpdate.Add(originalPos);
+                tilesPosToUpdate.Add(cellPos);
             
-                bool hasNeighborTile = !CheckNeighbors(parentTileMap, originalPos);
+                bool hasNeighborTile = !CheckNeighbors(parentTileMap, cellPos);
                 if (hasNeighborTile)
                 {
                     // Noise sampled at cell/17 gives a smooth, repeatable ragged edge; the same
                     // cell always gets the same result.
-                    hasNeighborTile = !(Mathf.PerlinNoise(originalPos.x / 17f, originalPos.y / 17f) > cutLimit);
+                    hasNeighborTile = !(Mathf.PerlinNoise(cellPos.x / 17f, cellPos.y / 17f) > cutLimit);
                 }
             
                 TileBase tile = hasNeighborTile ? Config.NestedTileBase : default;
                 tilesToUpdate.Add(tile);
 
-                originalPos = pos;
+                cellPos = pos;
             }
         }
     }
