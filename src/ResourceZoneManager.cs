@@ -25,7 +25,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 	/// <summary>
 	/// Single-slot buffer: overlap checks only need to know whether any link collider was hit.
 	/// </summary>
-	private Collider2D[] res = new Collider2D[1];
+	private Collider2D[] _linkOverlapResults = new Collider2D[1];
 	private void OnEnable()
 	{
 		_graphData.OnCurrentMissionZoneChanged += CurrentMissionZoneChanged;
@@ -98,7 +98,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 	private bool IsTileOverlapLink(Vector2 pos)
 	{
 		// Tests a one-unit box, so a link touching any part of the cell counts.
-		var colliders = Physics2D.OverlapBox(pos, Vector2.one, 0f, _tileOverlapLinkFilter, res);
+		var colliders = Physics2D.OverlapBox(pos, Vector2.one, 0f, _tileOverlapLinkFilter, _linkOverlapResults);
 		return colliders > 0;
 	}
 	
