@@ -144,17 +144,17 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 		return true;
 	}
 
-	public void GetOverlappedRemovableTilesBySpline(PolygonCollider2D _linkCollider , List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
+	public void GetOverlappedRemovableTilesBySpline(PolygonCollider2D linkCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
 	{
-		GetOverlappedRemovableTiles(_linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_SPLINE_GRID_SIZE, (cellPos) =>
+		GetOverlappedRemovableTiles(linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_SPLINE_GRID_SIZE, (cellPos) =>
 		{
 			return IsTileOverlapLink((Vector2)cellPos);
 		});
 	}
 
-	public void GetOverlappedRemovableTilesByNode(BoxCollider2D _linkCollider , List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
+	public void GetOverlappedRemovableTilesByNode(BoxCollider2D nodeCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
 	{
-		GetOverlappedRemovableTiles(_linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_NODE_GRID_SIZE);
+		GetOverlappedRemovableTiles(nodeCollider, overlappedColliders, ref cuttedTiles, EXTEND_NODE_GRID_SIZE);
 	}
 
 	private void GetOverlappedRemovableTiles(Collider2D checkCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> overlappedTiles, Vector3 gridCheckExtender, Func<Vector3, bool> specificCheck = null)
