@@ -146,9 +146,9 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 
 	public void GetOverlappedRemovableTilesBySpline(PolygonCollider2D linkCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
 	{
-		GetOverlappedRemovableTiles(linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_SPLINE_GRID_SIZE, (cellPos) =>
+		GetOverlappedRemovableTiles(linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_SPLINE_GRID_SIZE, (worldPos) =>
 		{
-			return IsTileOverlapLink((Vector2)cellPos);
+			return IsTileOverlapLink((Vector2)worldPos);
 		});
 	}
 
