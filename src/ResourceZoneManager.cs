@@ -48,17 +48,17 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 		{
 			if(resourceZone.Tilemap.GetUsedTilesCount() == 0) continue;
 			
-			var zoneBounds = new Bounds(resourceZone.Tilemap.WorldToLocal(locationBounds.center), resourceZone.Tilemap.WorldToLocal(locationBounds.size));
-			var unionZoneBounds = resourceZone.Tilemap.localBounds;
-			var isOverlapZone = unionZoneBounds.Intersects(zoneBounds);
+			var locationLocalBounds = new Bounds(resourceZone.Tilemap.WorldToLocal(locationBounds.center), resourceZone.Tilemap.WorldToLocal(locationBounds.size));
+			var tilemapBounds = resourceZone.Tilemap.localBounds;
+			var isOverlapZone = tilemapBounds.Intersects(locationLocalBounds);
 			if(isOverlapZone == false) continue;
 
 			// Clamps the scan to the intersection of the location and the zone; casting to int
 			// truncates toward zero.
-			var minX = (int) (zoneBounds.min.x < unionZoneBounds.min.x ? unionZoneBounds.min.x : zoneBounds.min.x);
-			var maxX = (int) (zoneBounds.max.x > unionZoneBounds.max.x ? unionZoneBounds.max.x : zoneBounds.max.x);
-			var minY = (int) (zoneBounds.min.y < unionZoneBounds.min.y ? unionZoneBounds.min.y : zoneBounds.min.y);
-			var maxY = (int) (zoneBounds.max.y > unionZoneBounds.max.y ? unionZoneBounds.max.y : zoneBounds.max.y);
+			var minX = (int) (locationLocalBounds.min.x < tilemapBounds.min.x ? tilemapBounds.min.x : locationLocalBounds.min.x);
+			var maxX = (int) (locationLocalBounds.max.x > tilemapBounds.max.x ? tilemapBounds.max.x : locationLocalBounds.max.x);
+			var minY = (int) (locationLocalBounds.min.y < tilemapBounds.min.y ? tilemapBounds.min.y : locationLocalBounds.min.y);
+			var maxY = (int) (locationLocalBounds.max.y > tilemapBounds.max.y ? tilemapBounds.max.y : locationLocalBounds.max.y);
 
 			var useAutoTile = IAutoTile.IsAutoTile(resourceZone.Tilemap);
 			var outerBorders = new Vector3Int[]{new Vector3Int(-1, 0, 0), new Vector3Int(0, 1, 0), new Vector3Int(1, 0, 0), new Vector3Int(0, -1, 0)};
