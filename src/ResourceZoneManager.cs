@@ -172,7 +172,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 	    var gridLayout = overlappedResourceZones[0].Tilemap;
 	    
 		var cuttedPosition = gridLayout.WorldToCell(checkCollider.bounds.center);
-		var cuttedSize = (Vector3) checkCollider.bounds.size;
+		var cuttedSize = checkCollider.bounds.size;
 		// The scan area is padded (two units for links, one for nodes) so partly covered edge
 		// cells are included.
 		cuttedSize += gridCheckExtender;
