@@ -19,7 +19,7 @@ public class MissionConstruction : BaseConstruction
         // Clears any handlers set up by base.Init so this is the only button.
         InspectorButtonHandlers.Clear();
         InspectorButtonHandlers.Add(new UIConstructionInspectorButtonHandler("Terms/term.gotomission", false, true,
-            callback =>
+            handler =>
             {
                 // The flag blocks repeated clicks until the camera switch completes.
                 if (Config.goToMissionLocation == null || _blockGoToMissionFlag) return;
