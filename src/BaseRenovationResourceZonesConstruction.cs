@@ -115,8 +115,9 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
 
     /// <summary>
     /// While planting is on and both kinds exist, each non-renovation recipe gets RenovationAmount
-    /// - 1 entries (at least 1) against one renovation entry. With RenovationAmount 3 and two
-    /// harvest recipes, the list holds 1 + 2*2 = 5 entries and planting is chosen with 1 in 5 odds.
+    /// - 1 entries (RenovationAmount itself when that is 1 or less) against one renovation entry.
+    /// With RenovationAmount 3 and two harvest recipes, the list holds 1 + 2*2 = 5 entries and
+    /// planting is chosen with 1 in 5 odds.
     /// </summary>
     protected override ProductionRecipe RollRecipe(List<ProductionRecipe> productionRecipes)
     {
