@@ -129,7 +129,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 			var rz = col.GetComponent<BaseResourceZone>();
 			if (rz.gameObject.activeInHierarchy && rz != currZone)
 			{
-				// Если на позиции cut есть тайл
+				// Если на позиции cellPos есть тайл
 				var tileBase = rz.Tilemap.GetTile(cellPos);
 				if (tileBase != null)
 					return false;
