@@ -38,8 +38,8 @@ public class BaseConstruction : MonoBehaviour
     private QuestManager _questManager;
     private PlayerStatisticManager _playerStatisticManager;
 
-    public System.Action<ProductionStatusType> OnProductionStatusChange;
-    public System.Action<ProductionRecipe, float> OnProductionProgressChange;
+    public Action<ProductionStatusType> OnProductionStatusChange;
+    public Action<ProductionRecipe, float> OnProductionProgressChange;
 
     public List<UIConstructionInspectorButtonHandler> InspectorButtonHandlers = new List<UIConstructionInspectorButtonHandler>();
 
@@ -761,8 +761,7 @@ public class BaseConstruction : MonoBehaviour
             constructionSchema.IsPaused = true;
         }
 
-        constructionSchema = AppendToSaveSchema(constructionSchema);
-        return constructionSchema;
+        return AppendToSaveSchema(constructionSchema);
     }
     
     protected virtual NodeSaveSchema.ConstructionSchema AppendToSaveSchema(NodeSaveSchema.ConstructionSchema schema)

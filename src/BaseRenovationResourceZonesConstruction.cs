@@ -76,14 +76,14 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
     /// Enabling a mode starts idle production; disabling it restarts production only if the running
     /// recipe belongs to that mode, so the next recipe is rolled without it.
     /// </summary>
-    private void HandleProductionOnModeChange(bool modeStatus, bool isCorrectActiveRecipes)
+    private void HandleProductionOnModeChange(bool modeStatus, bool isRenovationMode)
     {
         if (modeStatus && !IsProductionActive)
         {
             StartProduction();
         }
         else if (!modeStatus && IsProductionActive &&
-                 _currentProductionRecipe.IsRenovation == isCorrectActiveRecipes)
+                 _currentProductionRecipe.IsRenovation == isRenovationMode)
         {
             AbortProduction();
             StartProduction();
@@ -115,8 +115,9 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
 
     /// <summary>
     /// While planting is on and both kinds exist, each non-renovation recipe gets RenovationAmount
-    /// - 1 entries (at least 1) against one renovation entry. With RenovationAmount 3 and two
-    /// harvest recipes, the list holds 1 + 2*2 = 5 entries and planting is chosen with 1 in 5 odds.
+    /// - 1 entries (RenovationAmount itself when that is 1 or less) against one renovation entry.
+    /// With RenovationAmount 3 and two harvest recipes, the list holds 1 + 2*2 = 5 entries and
+    /// planting is chosen with 1 in 5 odds.
     /// </summary>
     protected override ProductionRecipe RollRecipe(List<ProductionRecipe> productionRecipes)
     {
@@ -129,14 +130,14 @@ public class BaseRenovationResourceZonesConstruction : BaseResourceZonesConstruc
 
         finalRenovationRecipes.Add(renovationRecipe);
 
-        List<ProductionRecipe> trespassingRecipes = productionRecipes.FindAll(i => !i.IsRenovation);
+        List<ProductionRecipe> miningRecipes = productionRecipes.FindAll(i => !i.IsRenovation);
 
-        if (trespassingRecipes.Count == 0) return productionRecipes[UnityEngine.Random.Range(0, productionRecipes.Count)];
+        if (miningRecipes.Count == 0) return productionRecipes[UnityEngine.Random.Range(0, productionRecipes.Count)];
 
         int addAmount = SourceResourceZone.Config.RenovationAmount;
         if (addAmount > 1) addAmount--;
         
-        for (int i = 0; i < addAmount; i++) finalRenovationRecipes.AddRange(trespassingRecipes);
+        for (int i = 0; i < addAmount; i++) finalRenovationRecipes.AddRange(miningRecipes);
 
         return finalRenovationRecipes[UnityEngine.Random.Range(0, finalRenovationRecipes.Count)];
     }

@@ -106,44 +106,44 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
                                      _resourceZoneManager.CELL_SIZE + posOffset - squareOffset;
                 Bounds cellBounds = new Bounds(cellCenter, _resourceZoneManager.CELL_SIZE);
                 
-                Vector3Int cellCenterPosToWorld = SourceResourceZone.Tilemap.WorldToCell(cellCenter);
+                Vector3Int cellPosition = SourceResourceZone.Tilemap.WorldToCell(cellCenter);
                 
                 Vector3 closestPointToRadiusCenter = cellBounds.ClosestPoint(centerOfRadiusWorldPositionToCell);
                 
-                ResourceZoneRadiusTile currentIterObj = _inRadiusTiles[tileIndex];
-                currentIterObj.Position = cellCenterPosToWorld;
-                currentIterObj.IsUnreachable = false;
+                ResourceZoneRadiusTile radiusTile = _inRadiusTiles[tileIndex];
+                radiusTile.Position = cellPosition;
+                radiusTile.IsUnreachable = false;
                 
                 if (SourceResourceZone.Config.IsRenovated)
                 {
                     // Noise is sampled only for renovated zones and gives the planting order once
                     // tiles are sorted.
-                    currentIterObj.NoiseFactor =
+                    radiusTile.NoiseFactor =
                         Mathf.PerlinNoise(cellCenter.x / tilemapSize.x, cellCenter.y / tilemapSize.y);
                 }
                 
 
                 // Cells whose nearest point lies farther than half a cell inside the influence
                 // radius are out of reach.
-                if (!currentIterObj.IsUnreachable && Vector3.Distance(worldRadiusCenter, closestPointToRadiusCenter) >
+                if (!radiusTile.IsUnreachable && Vector3.Distance(worldRadiusCenter, closestPointToRadiusCenter) >
                     Config.InfluenceRadius - 0.5f)
                 {
-                    currentIterObj.IsUnreachable = true;
+                    radiusTile.IsUnreachable = true;
                 }
 
-                if (!currentIterObj.IsUnreachable && !_resourceZoneManager.IsCellIsEmpty(SourceResourceZone,
-                        _inRadiusResourceZonesColliders, cellCenterPosToWorld))
+                if (!radiusTile.IsUnreachable && !_resourceZoneManager.IsCellIsEmpty(SourceResourceZone,
+                        _inRadiusResourceZonesColliders, cellPosition))
                 {
-                    currentIterObj.IsUnreachable = true;
+                    radiusTile.IsUnreachable = true;
                 }
 
-                if (!currentIterObj.IsUnreachable && IsNodeInRadiusOverlapTile(cellBounds))
+                if (!radiusTile.IsUnreachable && IsNodeInRadiusOverlapTile(cellBounds))
                 {
-                    currentIterObj.IsUnreachable = true;
+                    radiusTile.IsUnreachable = true;
                 }
 
                 // HasTile is set even for unreachable cells; lookups filter those out separately.
-                currentIterObj.HasTile = SourceResourceZone.Tilemap.HasTile(cellCenterPosToWorld);
+                radiusTile.HasTile = SourceResourceZone.Tilemap.HasTile(cellPosition);
                 tileIndex++;
             }
         }
@@ -172,9 +172,9 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
 
     protected virtual void SetCurrentResourceTile()
     {
-        IEnumerable<ResourceZoneRadiusTile> tilesWithResourcesCount = FindAllTiles(i => i.HasTile);
+        IEnumerable<ResourceZoneRadiusTile> tilesWithResources = FindAllTiles(i => i.HasTile);
 
-        int countTilesWithResources = tilesWithResourcesCount.Count();
+        int countTilesWithResources = tilesWithResources.Count();
 
         if (countTilesWithResources == 0)
         {
@@ -183,7 +183,7 @@ public class BaseResourceZonesConstruction : BaseRadiusedConstruction
         else
         {
             // Picks a random harvestable cell, or null when none is left.
-            CurrentResourceTile = tilesWithResourcesCount.ElementAt(UnityEngine.Random.Range(0, countTilesWithResources));
+            CurrentResourceTile = tilesWithResources.ElementAt(UnityEngine.Random.Range(0, countTilesWithResources));
         }
     }
 

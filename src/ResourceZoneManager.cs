@@ -25,7 +25,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 	/// <summary>
 	/// Single-slot buffer: overlap checks only need to know whether any link collider was hit.
 	/// </summary>
-	private Collider2D[] res = new Collider2D[1];
+	private Collider2D[] _linkOverlapResults = new Collider2D[1];
 	private void OnEnable()
 	{
 		_graphData.OnCurrentMissionZoneChanged += CurrentMissionZoneChanged;
@@ -48,17 +48,17 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 		{
 			if(resourceZone.Tilemap.GetUsedTilesCount() == 0) continue;
 			
-			var zoneBounds = new Bounds(resourceZone.Tilemap.WorldToLocal(locationBounds.center), resourceZone.Tilemap.WorldToLocal(locationBounds.size));
-			var unionZoneBounds = resourceZone.Tilemap.localBounds;
-			var isOverlapZone = unionZoneBounds.Intersects(zoneBounds);
+			var locationLocalBounds = new Bounds(resourceZone.Tilemap.WorldToLocal(locationBounds.center), resourceZone.Tilemap.WorldToLocal(locationBounds.size));
+			var tilemapBounds = resourceZone.Tilemap.localBounds;
+			var isOverlapZone = tilemapBounds.Intersects(locationLocalBounds);
 			if(isOverlapZone == false) continue;
 
 			// Clamps the scan to the intersection of the location and the zone; casting to int
 			// truncates toward zero.
-			var minX = (int) (zoneBounds.min.x < unionZoneBounds.min.x ? unionZoneBounds.min.x : zoneBounds.min.x);
-			var maxX = (int) (zoneBounds.max.x > unionZoneBounds.max.x ? unionZoneBounds.max.x : zoneBounds.max.x);
-			var minY = (int) (zoneBounds.min.y < unionZoneBounds.min.y ? unionZoneBounds.min.y : zoneBounds.min.y);
-			var maxY = (int) (zoneBounds.max.y > unionZoneBounds.max.y ? unionZoneBounds.max.y : zoneBounds.max.y);
+			var minX = (int) (locationLocalBounds.min.x < tilemapBounds.min.x ? tilemapBounds.min.x : locationLocalBounds.min.x);
+			var maxX = (int) (locationLocalBounds.max.x > tilemapBounds.max.x ? tilemapBounds.max.x : locationLocalBounds.max.x);
+			var minY = (int) (locationLocalBounds.min.y < tilemapBounds.min.y ? tilemapBounds.min.y : locationLocalBounds.min.y);
+			var maxY = (int) (locationLocalBounds.max.y > tilemapBounds.max.y ? tilemapBounds.max.y : locationLocalBounds.max.y);
 
 			var useAutoTile = IAutoTile.IsAutoTile(resourceZone.Tilemap);
 			var outerBorders = new Vector3Int[]{new Vector3Int(-1, 0, 0), new Vector3Int(0, 1, 0), new Vector3Int(1, 0, 0), new Vector3Int(0, -1, 0)};
@@ -98,7 +98,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 	private bool IsTileOverlapLink(Vector2 pos)
 	{
 		// Tests a one-unit box, so a link touching any part of the cell counts.
-		var colliders = Physics2D.OverlapBox(pos, Vector2.one, 0f, _tileOverlapLinkFilter, res);
+		var colliders = Physics2D.OverlapBox(pos, Vector2.one, 0f, _tileOverlapLinkFilter, _linkOverlapResults);
 		return colliders > 0;
 	}
 	
@@ -129,7 +129,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 			var rz = col.GetComponent<BaseResourceZone>();
 			if (rz.gameObject.activeInHierarchy && rz != currZone)
 			{
-				// Если на позиции cut есть тайл
+				// Если на позиции cellPos есть тайл
 				var tileBase = rz.Tilemap.GetTile(cellPos);
 				if (tileBase != null)
 					return false;
@@ -144,17 +144,17 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 		return true;
 	}
 
-	public void GetOverlappedRemovableTilesBySpline(PolygonCollider2D _linkCollider , List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
+	public void GetOverlappedRemovableTilesBySpline(PolygonCollider2D linkCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
 	{
-		GetOverlappedRemovableTiles(_linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_SPLINE_GRID_SIZE, (cellPos) =>
+		GetOverlappedRemovableTiles(linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_SPLINE_GRID_SIZE, (worldPos) =>
 		{
-			return IsTileOverlapLink((Vector2)cellPos);
+			return IsTileOverlapLink((Vector2)worldPos);
 		});
 	}
 
-	public void GetOverlappedRemovableTilesByNode(BoxCollider2D _linkCollider , List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
+	public void GetOverlappedRemovableTilesByNode(BoxCollider2D nodeCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> cuttedTiles)
 	{
-		GetOverlappedRemovableTiles(_linkCollider, overlappedColliders, ref cuttedTiles, EXTEND_NODE_GRID_SIZE);
+		GetOverlappedRemovableTiles(nodeCollider, overlappedColliders, ref cuttedTiles, EXTEND_NODE_GRID_SIZE);
 	}
 
 	private void GetOverlappedRemovableTiles(Collider2D checkCollider, List<Collider2D> overlappedColliders, ref Dictionary<BaseResourceZone, List<Vector3Int>> overlappedTiles, Vector3 gridCheckExtender, Func<Vector3, bool> specificCheck = null)
@@ -172,7 +172,7 @@ public class ResourceZoneManager : MonoBehaviour, IMPTService
 	    var gridLayout = overlappedResourceZones[0].Tilemap;
 	    
 		var cuttedPosition = gridLayout.WorldToCell(checkCollider.bounds.center);
-		var cuttedSize = (Vector3) checkCollider.bounds.size;
+		var cuttedSize = checkCollider.bounds.size;
 		// The scan area is padded (two units for links, one for nodes) so partly covered edge
 		// cells are included.
 		cuttedSize += gridCheckExtender;
