@@ -31,7 +31,7 @@ public class UIManager : MonoBehaviour, IMPTService
 
     private readonly QueueCommand _openCloseQueue = new QueueCommand();
 
-    private CALLENEX.UI.UIBaseWindow _currentWindow = null;
+    private UIBaseWindow _currentWindow = null;
     /// <summary>
     /// The root UI counts as shown whenever the master group is not fully transparent; ShowAllUI
     /// only ever sets alpha to 0 or 1.
