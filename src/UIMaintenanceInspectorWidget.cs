@@ -21,7 +21,7 @@ public class UIMaintenanceInspectorWidget : UIBaseInspectorWidget
     {
         // Constructions without maintenance costs leave the widget hidden, because base.Init is
         // never reached.
-        if (baseConstruction.Config.MaintenanceCost.Count == 0f) return;
+        if (baseConstruction.Config.MaintenanceCost.Count == 0) return;
 
         _baseConstruction = baseConstruction;
         _costsList = _recipesRow.Init(_baseConstruction.Config);
