@@ -17,7 +17,7 @@ public class UITextMeshProFadeCommand : BaseCommand
     private Tokyo.TokyoLerp _lerp;
     private float _startValue;
 
-    public UITextMeshProFadeCommand(TextMeshPro target, float endValue, float time, EaseType easeType = 0, bool isIgnoreTimescale = false)
+    public UITextMeshProFadeCommand(TextMeshPro target, float endValue, float time, EaseType easeType = EaseType.Linear, bool isIgnoreTimescale = false)
     {
         _target = target;
         _endValue = endValue;
