@@ -67,7 +67,7 @@ public class UIStuffRow : MonoBehaviour {
         if (_capacitySlider != null) {
             // With no positive limit the bar stays empty instead of dividing by zero; 7 of 20
             // gives 0.35.
-            _capacitySlider.value = _limit > 0 ? (float)amount / (float)_limit : 0;
+            _capacitySlider.value = _limit > 0 ? (float)amount / _limit : 0;
         }
     }
 
