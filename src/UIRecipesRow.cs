@@ -58,16 +58,16 @@ public class UIRecipesRow : MonoBehaviour
         return initedRows;
     }
 
-    private void InitView(UIStuffShort view, CostElement recipe, ResourceZoneDataSO resourceZoneData)
+    private void InitView(UIStuffShort view, CostElement costElement, ResourceZoneDataSO resourceZoneData)
     {
         // A cost with no stuff type is shown as the construction's source resource zone.
-        if (recipe.Stuff == null)
+        if (costElement.Stuff == null)
         {
             view.Init(resourceZoneData);
         }
         else
         {
-            view.Init(recipe);
+            view.Init(costElement);
         }
     }
     
