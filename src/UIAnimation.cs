@@ -34,7 +34,7 @@ public class UIAnimation : MonoBehaviour
 
     #endregion
 
-    #region Methodss
+    #region Methods
 
     private void Init()
     {
