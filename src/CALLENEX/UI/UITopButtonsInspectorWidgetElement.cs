@@ -6,15 +6,15 @@ namespace CALLENEX.UI
     {
         [SerializeField] UIButton _button = null;
 
-        public void Init(UIConstructionInspectorButtonHandler objectToggleHandler)
+        public void Init(UIConstructionInspectorButtonHandler buttonHandler)
         {
             // Toggles have their own widget, so a toggle handler leaves this button unbound.
-            if (objectToggleHandler.IsToggle)
+            if (buttonHandler.IsToggle)
             {
                 return;
             }
-            _button.SetTerm(objectToggleHandler.Term);
-            _button.onClick.AddListener(objectToggleHandler.OnInspectorButtonClick);
+            _button.SetTerm(buttonHandler.Term);
+            _button.onClick.AddListener(buttonHandler.OnInspectorButtonClick);
         }
         
         void OnDisable()
