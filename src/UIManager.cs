@@ -282,9 +282,9 @@ public class UIManager : MonoBehaviour, IMPTService
         OpenWindow(WindowType.PauseMenu);
     }
 
-    public void ShowAlert(System.Action<bool> isAccept)
+    public void ShowAlert(System.Action<bool> onAnswered)
     {
-        _alert.Show(isAccept);
+        _alert.Show(onAnswered);
     }
 
     public void OpenDiscord()

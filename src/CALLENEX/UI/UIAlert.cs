@@ -7,13 +7,13 @@ namespace CALLENEX.UI
 {
     public class UIAlert : MonoBehaviour
     {
-        private Action<bool> _isAccept;
+        private Action<bool> _onAnswered;
 
-        public void Show(Action<bool> isAccept)
+        public void Show(Action<bool> onAnswered)
         {
             // Only the latest callback is kept, so a second Show before any answer replaces the
             // first caller's callback.
-            _isAccept = isAccept;
+            _onAnswered = onAnswered;
             gameObject.SetActive(true);
         }
 
@@ -21,13 +21,13 @@ namespace CALLENEX.UI
         {
             // The window is hidden before the callback runs, so the callback may call Show again.
             gameObject.SetActive(false);
-            _isAccept?.Invoke(true);
+            _onAnswered?.Invoke(true);
         }
 
         public void OnDeclineClick()
         {
             gameObject.SetActive(false);
-            _isAccept?.Invoke(false);
+            _onAnswered?.Invoke(false);
         }
     }
 }
