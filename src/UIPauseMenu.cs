@@ -44,7 +44,7 @@ public class UIPauseMenu : UIBaseWindow
         _creditsButton.onClick.RemoveAllListeners();
         _exitButton.onClick.RemoveAllListeners();
 
-        // Close sets the pause speed again rather than restoring the previous speed.
+        // Pause toggles: with the game paused it resumes the speed kept from before the pause.
         GameManager.SetGameSpeed(DataManager.GameSpeedStatuses.Pause);
 
         base.Close();

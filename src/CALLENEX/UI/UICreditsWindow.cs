@@ -21,7 +21,8 @@ namespace CALLENEX.UI
         }
 
         /// <summary>
-        /// Disabling the window requests Pause again rather than restoring the earlier speed.
+        /// Pause toggles: with the game paused, disabling the window resumes the speed kept from
+        /// before the pause.
         /// </summary>
         private void OnDisable()
         {
