@@ -96,20 +96,20 @@ namespace CALLENEX.UI
             
             foreach (var bc in gameplayConstructions)
             {
-                foreach (var pinOut in bc.Config.PinsOut.Where(p => p.IsUnlocked).Select(i => i.StuffType))
+                foreach (var outStuffType in bc.Config.PinsOut.Where(p => p.IsUnlocked).Select(i => i.StuffType))
                 {
-                    if (_stuffList[storageTier].Contains(pinOut))
+                    if (_stuffList[storageTier].Contains(outStuffType))
                     {
                         continue;
                     }
 
                     // Goods already shown under a later tier are not duplicated in the first tab.
-                    if (stuffListDistinct.Contains(pinOut))
+                    if (stuffListDistinct.Contains(outStuffType))
                     {
                         continue;
                     }
 
-                    _stuffList[storageTier].Add(pinOut);
+                    _stuffList[storageTier].Add(outStuffType);
                 }
             }
         }
