@@ -31,7 +31,7 @@ public class UIManager : MonoBehaviour, IMPTService
 
     private readonly QueueCommand _openCloseQueue = new QueueCommand();
 
-    private CALLENEX.UI.UIBaseWindow _currentWindow = null;
+    private UIBaseWindow _currentWindow = null;
     /// <summary>
     /// The root UI counts as shown whenever the master group is not fully transparent; ShowAllUI
     /// only ever sets alpha to 0 or 1.
@@ -282,9 +282,9 @@ public class UIManager : MonoBehaviour, IMPTService
         OpenWindow(WindowType.PauseMenu);
     }
 
-    public void ShowAlert(System.Action<bool> isAccept)
+    public void ShowAlert(System.Action<bool> onAnswered)
     {
-        _alert.Show(isAccept);
+        _alert.Show(onAnswered);
     }
 
     public void OpenDiscord()
