@@ -18,7 +18,7 @@ public class TransformMoveCommand : BaseCommand
     private Vector3 _startLocalPosition;
     private Vector3 _startWorldPosition;
 
-    public TransformMoveCommand(Transform target, Vector3 endValue, bool isLocal, float time, EaseType easeType = 0, bool isIgnoreTimescale = false)
+    public TransformMoveCommand(Transform target, Vector3 endValue, bool isLocal, float time, EaseType easeType = EaseType.Linear, bool isIgnoreTimescale = false)
     {
         _target = target;
         _endValue = endValue;

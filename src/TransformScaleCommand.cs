@@ -17,7 +17,7 @@ public class TransformScaleCommand : BaseCommand
     private readonly EaseType _easeType;
     private readonly bool _isIgnoreTimescale;
 
-    public TransformScaleCommand(Transform target, Vector3 endValue, float time, EaseType easeType = 0, bool isIgnoreTimescale = false)
+    public TransformScaleCommand(Transform target, Vector3 endValue, float time, EaseType easeType = EaseType.Linear, bool isIgnoreTimescale = false)
     {
         _target = target;
         _endValue = endValue;
